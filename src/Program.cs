@@ -1,0 +1,48 @@
+using System;
+using System.Runtime.CompilerServices;
+
+[assembly: InternalsVisibleTo("BulkConfirm.Tests")]
+
+namespace BulkConfirm
+{
+	static class Program
+	{
+		public static BulkReqTable brTable = new BulkReqTable();	// リクエスト一覧
+		public static int brInt = 0;								// 選択行（一覧の位置）
+		public static string sErrMes = "";							// 直前の処理のメッセージ
+		public static QkanUserTable qut = null;						// WebQKAN利用者一覧
+		public static string OrcaUid = "";							// 日レセの排他制御UID
+		public static string KarteUid = Guid.NewGuid().ToString();	// このクライアントのUID
+
+		// 選択中のリクエスト
+		public static BulkReq GetCurrentBR()
+		{
+			if (brInt >= 0 && brInt < brTable.BulkReqList.Count)
+				return brTable.BulkReqList[brInt];
+			return null;
+		}
+
+		// 選択中のリクエストを削除
+		public static bool DeleteReq()
+		{
+			if (GetCurrentBR() == null)
+				return false;
+			brTable.BulkReqList.RemoveAt(brInt);
+			return brTable.Save();
+		}
+
+		// 日レセ・WebQKANに登録済みのリクエストをすべて削除
+		public static bool DeleteReqAll()
+		{
+			brTable.BulkReqList.RemoveAll(x => x.Regist == "登録済");
+			return brTable.Save();
+		}
+
+		// 結果取得済み・エラー返却のリクエストをすべて削除
+		public static bool DeleteReqAll2()
+		{
+			brTable.BulkReqList.RemoveAll(x => x.Checked || StrUty.NotEmpty(x.Result));
+			return brTable.Save();
+		}
+	}
+}
