@@ -83,29 +83,27 @@ namespace BulkConfirm
 	public class HokenInfo
 	{
 		// メンバ
-		private  string _kbn;			// 保険証区分
+		private  string _hokenKbn;		// 保険証区分
 		private  string _hokensyaNo;	// 保険者番号（医療扶助は負担者番号）
 		private  string _kigo;			// 記号
 		private  string _bango;			// 番号（医療扶助は受給者番号）
 		private  string _eda;			// 枝番
-		private  string _honKzk;		// 本人家族区分
 		private  string _shikakuFrom;	// 有効開始日
 		private  string _shikakuTo;		// 有効終了日
 
 		// プロパティ
-		public string Kbn         { get { return _kbn;         } set { _kbn         = value; } }
+		public string HokenKbn    { get { return _hokenKbn;    } set { _hokenKbn    = value; } }
 		public string HokensyaNo  { get { return _hokensyaNo;  } set { _hokensyaNo  = value; } }
 		public string Kigo        { get { return _kigo;        } set { _kigo        = value; } }
 		public string Bango       { get { return _bango;       } set { _bango       = value; } }
 		public string Eda         { get { return _eda;         } set { _eda         = value; } }
-		public string HonKzk      { get { return _honKzk;      } set { _honKzk      = value; } }
 		public string ShikakuFrom { get { return _shikakuFrom; } set { _shikakuFrom = value; } }
 		public string ShikakuTo   { get { return _shikakuTo;   } set { _shikakuTo   = value; } }
 
 		// コンストラクタ
 		public HokenInfo()
 		{
-			_kbn = ""; _hokensyaNo = ""; _kigo = ""; _bango = ""; _eda = ""; _honKzk = "";
+			_hokenKbn = ""; _hokensyaNo = ""; _kigo = ""; _bango = ""; _eda = "";
 			_shikakuFrom = ""; _shikakuTo = "";
 		}
 	}
