@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Windows.Forms;
 using Xunit;
 
@@ -31,6 +34,49 @@ namespace BulkConfirm.Tests
             Program.brTable = new BulkReqTable();
         }
 
+        private readonly List<IDisposable> hosts = new List<IDisposable>();
+
+        /// <summary>
+        /// Starts the stand-ins (terminal, ORCA, WebQKAN, update source) on this machine with
+        /// their shipped data, and points the settings at them.
+        /// </summary>
+        public TestEnv StartHosts()
+        {
+            string data = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data");
+            string stubs = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../stubs"));
+            var a = Settings.appSettings;
+            int orca = FreePort(), qkan = FreePort(), update = FreePort();
+            var term = new StubHosts.Terminal(a.ReqDir, a.ResDir, Dir("terminal"), Path.Combine(data, "oqs.xml"));
+            var o = new StubHosts.OrcaHost(orca, Path.Combine(data, "orca.xml"));
+            var q = new StubHosts.QkanHost(qkan, Path.Combine(data, "qkan.xml"));
+            var u = new StubHosts.UpdateHost(update, "1.0.1");
+            hosts.AddRange(new IDisposable[] { term, o, q, u });
+            term.Start(); o.Start(); q.Start(); u.Start();
+
+            // the sample settings, with this test's folders and ports
+            var sample = new System.Xml.XmlDocument();
+            sample.Load(Path.Combine(stubs, "setting.xml"));
+            File.WriteAllText(Path.Combine(Application.StartupPath, "setting.xml"), sample.OuterXml
+                .Replace("/tmp/bulkconfirm/req", a.ReqDir).Replace("/tmp/bulkconfirm/res", a.ResDir)
+                .Replace("/tmp/bulkconfirm", Root).Replace(">18100<", ">" + orca + "<")
+                .Replace(">18101<", ">" + qkan + "<").Replace(":18102/", ":" + update + "/")
+                .Replace(">stubs/qkan-client.p12<", ">" + Path.Combine(stubs, "qkan-client.p12") + "<"));
+            Settings.ReLoad();
+            Settings.appSettings.TimeOutCount = 10;
+            Settings.Save();
+            Program.qut = null;
+            return this;
+        }
+
+        private static int FreePort()
+        {
+            var l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            return port;
+        }
+
         public string Dir(string name)
         {
             string p = Path.Combine(Root, name);
@@ -50,6 +96,7 @@ namespace BulkConfirm.Tests
 
         public void Dispose()
         {
+            foreach (var h in hosts) h.Dispose();
             if (Environment.GetEnvironmentVariable("KEEP") == null) Clean();
             if (Directory.Exists(Root)) Directory.Delete(Root, true);
         }
