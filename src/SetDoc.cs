@@ -61,6 +61,8 @@ namespace BulkConfirm
 		public int[] MainListCol = new int[0];
 		public int[] YukoListColNew = new int[0];
 		public int[] PtEditListCol = new int[0];
+		// バージョンアップの確認
+		public string UpdateURL = "";		// 最新バージョン番号の取得先
 	}
 
 	/// <summary>
