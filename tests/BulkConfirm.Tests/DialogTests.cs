@@ -116,6 +116,7 @@ namespace BulkConfirm.Tests
                 Assert.Equal(new[] { "EmergencyMedication.pdf", "EmergencySummary.pdf" }, items);
                 Assert.All(items, x => Assert.StartsWith("%PDF", File.ReadAllText(Path.Combine(F<string>(f, "sPdfDir"), x))));
 
+                System.Threading.Thread.Sleep(1100);  // a new session name (it counts seconds)
                 F<TextBox>(f, "txBango").Text = "99999999";
                 Assert.Equal("該当する資格情報が存在しません", Call(f, "GetEmergency"));
             }
