@@ -373,7 +373,7 @@ namespace BulkConfirm
 
         }
 
-        private System.Windows.Forms.DataGridView dgvResList;
+        protected System.Windows.Forms.DataGridView dgvResList;
         private System.Windows.Forms.GroupBox groupBox1;
         private System.Windows.Forms.Label lbKensu;
         private System.Windows.Forms.Label lbUkeNo;

@@ -11,7 +11,7 @@ namespace BulkConfirm
         public string pUkeNo = "";
         public string pKbn = "";
         public int viewmode = 0; //0: orca 1:qkan
-        readonly HouOnResTable horTable = new HouOnResTable();
+        protected readonly HouOnResTable horTable = new HouOnResTable();
         readonly SetDoc sd = new SetDoc();
 
         public FormYukoList()
@@ -105,6 +105,8 @@ namespace BulkConfirm
                                     hInfo.ShikakuFrom = StrUty.GetValue(xHoken.Descendants("InsuredCardValidDate"));
                                     hInfo.ShikakuTo = StrUty.GetValue(xHoken.Descendants("InsuredCardExpirationDate"));
                                 }
+                                hInfo.GentekiKbn = StrUty.GetValue(xHoken.Descendants("LimitApplicationCertificateClassification"));
+                                hInfo.ToksituKbn = StrUty.GetValue(xHoken.Descendants("SpecificDiseasesCertificateClassification"));
                                 hou.Hoken.Add(hInfo);
                             }
                         }
@@ -182,6 +184,8 @@ namespace BulkConfirm
                                     ShikakuFrom = StrUty.GetValue(xHoken.Descendants("InsuredCardValidDate")),
                                     ShikakuTo = StrUty.GetValue(xHoken.Descendants("InsuredCardExpirationDate"))
                                 };
+                                hInfo.GentekiKbn = StrUty.GetValue(xHoken.Descendants("LimitApplicationCertificateClassification"));
+                                hInfo.ToksituKbn = StrUty.GetValue(xHoken.Descendants("SpecificDiseasesCertificateClassification"));
                                 hou.Hoken.Add(hInfo);
                             }
                         }

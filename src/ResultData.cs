@@ -90,6 +90,8 @@ namespace BulkConfirm
 		private  string _eda;			// 枝番
 		private  string _shikakuFrom;	// 有効開始日
 		private  string _shikakuTo;		// 有効終了日
+		private  string _gentekiKbn;	// 限度額適用認定証区分
+		private  string _toksituKbn;	// 特定疾病療養受療証区分
 
 		// プロパティ
 		public string HokenKbn    { get { return _hokenKbn;    } set { _hokenKbn    = value; } }
@@ -99,12 +101,14 @@ namespace BulkConfirm
 		public string Eda         { get { return _eda;         } set { _eda         = value; } }
 		public string ShikakuFrom { get { return _shikakuFrom; } set { _shikakuFrom = value; } }
 		public string ShikakuTo   { get { return _shikakuTo;   } set { _shikakuTo   = value; } }
+		public string GentekiKbn  { get { return _gentekiKbn;  } set { _gentekiKbn  = value; } }
+		public string ToksituKbn  { get { return _toksituKbn;  } set { _toksituKbn  = value; } }
 
 		// コンストラクタ
 		public HokenInfo()
 		{
 			_hokenKbn = ""; _hokensyaNo = ""; _kigo = ""; _bango = ""; _eda = "";
-			_shikakuFrom = ""; _shikakuTo = "";
+			_shikakuFrom = ""; _shikakuTo = ""; _gentekiKbn = ""; _toksituKbn = "";
 		}
 	}
 
