@@ -49,6 +49,19 @@ namespace BulkConfirm
         {
         }
 
+        /// <summary>
+        /// 登録が済んだリクエストを登録済にして、リクエスト一覧を保存する
+        /// </summary>
+        protected void SetRegist()
+        {
+            var br = Program.brTable.BulkReqList.Find(x => x.UkeNo == pUkeNo);
+            if (br != null)
+            {
+                br.Regist = "登録済";
+                Program.brTable.Save();
+            }
+        }
+
         private void button2_Click(object sender, EventArgs e)
         {
             Close();
