@@ -649,7 +649,7 @@ namespace BulkConfirm
 
             // The picker's date is passed as a yyyy-MM-dd string.
             var yoyakuPtList = this.oc.GetYoyakuPtList(
-                StrUty.GetSeireki(this.dateTimePicker1.Value.ToShortDateString(), "yyyy-MM-dd"));
+                StrUty.GetSeireki(this.dateTimePicker1.Value.ToString("yyyyMMdd"), "yyyy-MM-dd"));
             // Null means the lookup failed, with details in the error log. An empty list means no
             // appointments, which returns silently.
             if (yoyakuPtList == null)

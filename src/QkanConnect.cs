@@ -286,7 +286,7 @@ namespace BulkConfirm
                     ptl.PtID = qu.Patient_Code;
                     ptl.Name = string.Format("{0} {1}", qu.Family_Name, qu.First_Name);
                     ptl.Kana = string.Format("{0} {1}", qu.Family_Name_Kana, qu.First_Name_Kana);
-                    ptl.Sex = qu.Sex;
+                    ptl.Sex = StrUty.GetSexCode(qu.Sex);
                     // The stored Birthday is reformatted with the "yyyyMMdd" pattern for display
                     // in the list.
                     ptl.Birth = StrUty.GetSeireki(qu.Birthday, "yyyyMMdd");
@@ -324,7 +324,7 @@ namespace BulkConfirm
                     ptl.PtID = qu.Patient_Code;
                     ptl.Name = string.Format("{0} {1}", qu.Family_Name, qu.First_Name);
                     ptl.Kana = string.Format("{0} {1}", qu.Family_Name_Kana, qu.First_Name_Kana);
-                    ptl.Sex = qu.Sex;
+                    ptl.Sex = StrUty.GetSexCode(qu.Sex);
                     ptl.Birth = StrUty.GetSeireki(qu.Birthday, "yyyyMMdd");
                     lst.Add(ptl);
                 }
@@ -982,7 +982,7 @@ namespace BulkConfirm
                 {
                     url = url.Substring(0, url.Length - 1);
                 }
-                if (sd.appSettings.Port != "")
+                if (sd.appSettings.QkanPort != "")
                 {
                     url = url + ":" + sd.appSettings.QkanPort;
                 }
