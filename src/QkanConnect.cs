@@ -982,7 +982,7 @@ namespace BulkConfirm
                 {
                     url = url.Substring(0, url.Length - 1);
                 }
-                if (sd.appSettings.Port != "")
+                if (sd.appSettings.QkanPort != "")
                 {
                     url = url + ":" + sd.appSettings.QkanPort;
                 }

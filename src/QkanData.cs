@@ -96,8 +96,8 @@ namespace BulkConfirm
 				qu.First_Name = Text(n, "Patient_First_Name");
 				qu.Family_Name_Kana = Text(n, "Patient_Family_Kana");
 				qu.First_Name_Kana = Text(n, "Patient_First_Kana");
-				// QkanConnect.GetPatientDataと同じく、性別は漢字、生年月日はyyyy-MM-ddで持つ
-				qu.Sex = StrUty.GetSex(Text(n, "Patient_Sex"));
+				// 性別はコードのまま（患者リストと照合に使う）、生年月日はyyyy-MM-ddで持つ
+				qu.Sex = Text(n, "Patient_Sex");
 				qu.Birthday = StrUty.GetSeireki(Text(n, "Patient_Birthday"), "yyyy-MM-dd");
 				qu.Last_Time = Text(n, "Last_Time");
 				qu.Show_Flag = Text(n, "Show_Flag");

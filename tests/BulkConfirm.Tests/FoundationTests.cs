@@ -108,7 +108,7 @@ namespace BulkConfirm.Tests
                 var u2 = t.QkanUserList.Single(x => x.Patient_Id == "2");
                 Assert.Equal("鈴木", u2.Family_Name);
                 Assert.Equal("1948-11-23", u2.Birthday);
-                Assert.Equal("女", u2.Sex);
+                Assert.Equal("2", u2.Sex);
             }
         }
 
