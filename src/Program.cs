@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.CompilerServices;
+using System.Windows.Forms;
 
 [assembly: InternalsVisibleTo("BulkConfirm.Tests")]
 
@@ -13,6 +14,14 @@ namespace BulkConfirm
 		public static QkanUserTable qut = null;						// WebQKAN利用者一覧
 		public static string OrcaUid = "";							// 日レセの排他制御UID
 		public static string KarteUid = Guid.NewGuid().ToString();	// このクライアントのUID
+
+		[STAThread]
+		static void Main()
+		{
+			Application.EnableVisualStyles();
+			Application.SetCompatibleTextRenderingDefault(false);
+			Application.Run(new FormMain());
+		}
 
 		// 選択中のリクエスト
 		public static BulkReq GetCurrentBR()
