@@ -83,7 +83,7 @@ namespace BulkConfirm.Tests
                     var rows = Load(f, "dgvResult");
                     Assert.Equal("オンライン診療 同意済資格確認結果", f.Text);
                     Assert.Equal(new[] { "0000002002", "有効", "被保険者証（一般）", "佐藤　花子(サトウ　ハナコ)", "女", "S23.11.23", "39131015", "", "12345678", "",
-                        "R 5.11.23", "", "R 8.10.15", "R 9.10.14", "○", "○", "○", "○", "○", "" }, rows[0]);
+                        "R 5.11.23", "", "R 8.10.15", "R 9.10.14", "○", "○", "○", "○", "○", "", "" }, rows[0]);
                     Assert.Equal(new[] { "0000001009", "医療扶助", "12136020", "3456782", "R 8. 7. 1" }, new[] { rows[1][0], rows[1][2], rows[1][6], rows[1][8], rows[1][10] });
 
                     var hor = Field<List<HouOnResult>>(f, "horList")[0];
