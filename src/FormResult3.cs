@@ -42,7 +42,7 @@ namespace BulkConfirm
                     try
                     {
                         // 生年月日・性別で探し、複数いれば氏名で選ぶ
-                        var lst = qkan.GetPatient(hor.Birth, StrUty.GetSex(hor.Sex), ref Program.qut);
+                        var lst = qkan.GetPatient(hor.Birth, hor.Sex, ref Program.qut);
                         if (Program.qut == null || lst.Contains(null))
                             throw new Exception("WebQKAN：利用者情報が取得できませんでした");
                         if (lst.Count > 1)
