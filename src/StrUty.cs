@@ -1556,7 +1556,7 @@ namespace BulkConfirm
                     // narrowing, and the online period to lie inside the billing-system period.
                     // Dates are compared as yyyyMMdd strings, so ordinal order equals date order;
                     // for example "20240401" <= "20240501" holds.
-                    if ((chk1 == chk5) && (chk2 == chk6) && (string.Compare(chk3, chk7) <= 0) && (string.Compare(chk4, chk8) >= 0))
+                    if ((chk1 == chk5) && (chk2 == chk6) && (string.Compare(chk7, chk3) <= 0) && (string.Compare(chk8, chk4) >= 0))
                     {
                         iRet = 3;
                         if (bLogFlg == true)

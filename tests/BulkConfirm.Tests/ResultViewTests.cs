@@ -62,7 +62,7 @@ namespace BulkConfirm.Tests
                 {
                     var rows = Load(f, "dgvResult");
                     Assert.Equal("6件", Field<Label>(f, "lbKensu").Text);
-                    Assert.Equal(new[] { "12131017", "1234567", "山田　太郎(ヤマダ　タロウ)", "男", "S25. 4. 1", "R 7. 4. 1", "" }, rows[0]);
+                    Assert.Equal(new[] { "12131017", "1234567", "山田　太郎(ヤマダ　タロウ)", "男", "S25. 4. 1", "R 7. 4. 1", "", "" }, rows[0]);
                     Assert.Equal(new[] { "12116014", "1234567", "R 7.10. 1", "R 8. 9.30" }, new[] { rows[2][0], rows[2][1], rows[2][5], rows[2][6] });
                     Assert.Equal(6, rows.Count);
                 }
