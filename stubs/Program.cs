@@ -16,6 +16,7 @@ namespace StubHosts
                 ["--req"] = "/tmp/bulkconfirm/req",
                 ["--res"] = "/tmp/bulkconfirm/res",
                 ["--work"] = "/tmp/bulkconfirm/terminal",
+                ["--face"] = "/tmp/bulkconfirm/face",    // the folder ORCA takes result files in from
                 ["--data"] = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data"),
                 ["--orca-port"] = "18100",
                 ["--qkan-port"] = "18101",
@@ -29,6 +30,7 @@ namespace StubHosts
             }
 
             string data = opt["--data"];
+            Directory.CreateDirectory(opt["--face"]);
             using (var term = new Terminal(opt["--req"], opt["--res"], opt["--work"], Path.Combine(data, "oqs.xml")))
             using (var orca = new OrcaHost(int.Parse(opt["--orca-port"]), Path.Combine(data, "orca.xml")))
             using (var qkan = new QkanHost(int.Parse(opt["--qkan-port"]), Path.Combine(data, "qkan.xml")))
