@@ -1,8 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Windows.Forms;
-using System.Xml.Serialization;
 
 namespace BulkConfirm
 {
@@ -62,11 +59,6 @@ namespace BulkConfirm
 	{
 		public List<BulkReq> BulkReqList = new List<BulkReq>();
 
-		private static string FilePath
-		{
-			get { return Path.Combine(Application.StartupPath, "bulkreq.xml"); }
-		}
-
 		public BulkReqTable()
 		{
 			ReLoad();
@@ -74,38 +66,12 @@ namespace BulkConfirm
 
 		public void ReLoad()
 		{
-			BulkReqList = new List<BulkReq>();
-			try
-			{
-				if (File.Exists(FilePath))
-				{
-					using (var fs = new FileStream(FilePath, FileMode.Open, FileAccess.Read))
-					{
-						BulkReqList = (List<BulkReq>)new XmlSerializer(typeof(List<BulkReq>)).Deserialize(fs);
-					}
-				}
-			}
-			catch (Exception ex)
-			{
-				ErrorLog.Write("リクエスト一覧読込エラー", ex);
-			}
+			BulkReqList = XmlStore.Load<List<BulkReq>>("bulkreq.xml");
 		}
 
 		public bool Save()
 		{
-			try
-			{
-				using (var fs = new FileStream(FilePath, FileMode.Create, FileAccess.Write))
-				{
-					new XmlSerializer(typeof(List<BulkReq>)).Serialize(fs, BulkReqList);
-				}
-				return true;
-			}
-			catch (Exception ex)
-			{
-				ErrorLog.Write("リクエスト一覧保存エラー", ex);
-				return false;
-			}
+			return XmlStore.Save("bulkreq.xml", BulkReqList);
 		}
 	}
 }

@@ -1,8 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Windows.Forms;
-using System.Xml.Serialization;
 
 namespace BulkConfirm
 {
@@ -48,40 +45,17 @@ namespace BulkConfirm
 	{
 		public List<PTList> ArrayPTList = new List<PTList>();
 
-		private readonly string filePath;
+		private readonly string sFile;
 
 		public PTListTable(int iKind)
 		{
-			filePath = Path.Combine(Application.StartupPath, string.Format("ptlist{0}.xml", iKind));
-			try
-			{
-				if (File.Exists(filePath))
-				{
-					using (var fs = new FileStream(filePath, FileMode.Open, FileAccess.Read))
-					{
-						ArrayPTList = (List<PTList>)new XmlSerializer(typeof(List<PTList>)).Deserialize(fs);
-					}
-				}
-			}
-			catch (Exception ex)
-			{
-				ErrorLog.Write("患者リスト読込エラー", ex);
-			}
+			sFile = string.Format("ptlist{0}.xml", iKind);
+			ArrayPTList = XmlStore.Load<List<PTList>>(sFile);
 		}
 
 		public void Save()
 		{
-			try
-			{
-				using (var fs = new FileStream(filePath, FileMode.Create, FileAccess.Write))
-				{
-					new XmlSerializer(typeof(List<PTList>)).Serialize(fs, ArrayPTList);
-				}
-			}
-			catch (Exception ex)
-			{
-				ErrorLog.Write("患者リスト保存エラー", ex);
-			}
+			XmlStore.Save(sFile, ArrayPTList);
 		}
 	}
 }

@@ -1,8 +1,5 @@
 using System;
 using System.Drawing;
-using System.IO;
-using System.Windows.Forms;
-using System.Xml.Serialization;
 
 namespace BulkConfirm
 {
@@ -72,11 +69,6 @@ namespace BulkConfirm
 	{
 		public AppSettings appSettings;
 
-		private static string FilePath
-		{
-			get { return Path.Combine(Application.StartupPath, "setting.xml"); }
-		}
-
 		public SetDoc()
 		{
 			ReLoad();
@@ -84,36 +76,12 @@ namespace BulkConfirm
 
 		public void ReLoad()
 		{
-			appSettings = new AppSettings();
-			try
-			{
-				if (File.Exists(FilePath))
-				{
-					using (var fs = new FileStream(FilePath, FileMode.Open, FileAccess.Read))
-					{
-						appSettings = (AppSettings)new XmlSerializer(typeof(AppSettings)).Deserialize(fs);
-					}
-				}
-			}
-			catch (Exception ex)
-			{
-				ErrorLog.Write("設定ファイル読込エラー", ex);
-			}
+			appSettings = XmlStore.Load<AppSettings>("setting.xml");
 		}
 
 		public void Save()
 		{
-			try
-			{
-				using (var fs = new FileStream(FilePath, FileMode.Create, FileAccess.Write))
-				{
-					new XmlSerializer(typeof(AppSettings)).Serialize(fs, appSettings);
-				}
-			}
-			catch (Exception ex)
-			{
-				ErrorLog.Write("設定ファイル保存エラー", ex);
-			}
+			XmlStore.Save("setting.xml", appSettings);
 		}
 	}
 }
