@@ -9,26 +9,13 @@ using Xunit;
 
 namespace BulkConfirm.Tests
 {
+    using static Reflect;
+
     /// <summary>
     /// FormSetting, FormUpdate, frmEmg and RevMsgWindow, through their handlers against the stand-ins.
     /// </summary>
     public class DialogTests
     {
-        private static object Call(object o, string name, params object[] args) =>
-            o.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(o, args);
-
-        private static T F<T>(object o, string name) =>
-            (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
-
-        private static int ClosedPort()
-        {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            int port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return port;
-        }
-
         [Fact]
         public void SettingsDialogSavesOnOkAndCancelAfterTheTerminalCheckRestoresTheFile()
         {
@@ -36,10 +23,10 @@ namespace BulkConfirm.Tests
             {
                 using (var f = new FormSetting())
                 {
-                    F<NumericUpDown>(f, "nuInterval").Value = 12;
-                    F<CheckBox>(f, "chkUseEmg").Checked = false;
-                    F<ComboBox>(f, "cbPDFName").SelectedIndex = 2;
-                    F<ComboBox>(f, "cbKana").SelectedIndex = 1;
+                    Get<NumericUpDown>(f, "nuInterval").Value = 12;
+                    Get<CheckBox>(f, "chkUseEmg").Checked = false;
+                    Get<ComboBox>(f, "cbPDFName").SelectedIndex = 2;
+                    Get<ComboBox>(f, "cbKana").SelectedIndex = 1;
                     Call(f, "btnOK_Click", null, EventArgs.Empty);
                 }
                 var a = new SetDoc().appSettings;
@@ -51,7 +38,7 @@ namespace BulkConfirm.Tests
                 // the check saves what is typed (here no institution code, which the terminal refuses); Cancel puts the file back
                 using (var f = new FormSetting())
                 {
-                    F<TextBox>(f, "txHospCode").Text = "";
+                    Get<TextBox>(f, "txHospCode").Text = "";
                     Assert.StartsWith("オンライン資格確認端末と疎通できませんでした", (string)Call(f, "CommCheck"));
                     Assert.Equal("", new SetDoc().appSettings.HospCode);
                     Call(f, "FormSetting_FormClosed", null, null);
@@ -68,7 +55,7 @@ namespace BulkConfirm.Tests
             {
                 Assert.Equal("日レセに接続できました。", Call(f, "OrcaCheck"));
                 Assert.Equal("WebQKANに接続できました。", Call(f, "QkanCheck"));
-                F<TextBox>(f, "txPort").Text = ClosedPort().ToString();
+                Get<TextBox>(f, "txPort").Text = TestEnv.FreePort().ToString();
                 Assert.StartsWith("日レセに接続できませんでした。\r\n", (string)Call(f, "OrcaCheck"));
             }
         }
@@ -81,19 +68,19 @@ namespace BulkConfirm.Tests
             {
                 Call(f, "CheckVersion");    // the stand-in of the sample settings has 1.0.1
                 Assert.Equal(new[] { "1.0.0", "1.0.1", "新しいバージョンがあります。" },
-                    new[] { F<Label>(f, "lbNow").Text, F<Label>(f, "lbNew").Text, F<Label>(f, "lbMes").Text });
+                    new[] { Get<Label>(f, "lbNow").Text, Get<Label>(f, "lbNew").Text, Get<Label>(f, "lbMes").Text });
 
-                int port = ClosedPort();
+                int port = TestEnv.FreePort();
                 env.Settings.appSettings.UpdateURL = "http://127.0.0.1:" + port + "/version";
                 env.Settings.Save();
                 using (var same = new StubHosts.UpdateHost(port, "1.0.0"))
                 {
                     same.Start();
                     Call(f, "CheckVersion");
-                    Assert.Equal("お使いのバージョンは最新です。", F<Label>(f, "lbMes").Text);
+                    Assert.Equal("お使いのバージョンは最新です。", Get<Label>(f, "lbMes").Text);
                 }
                 Call(f, "CheckVersion");
-                Assert.StartsWith("最新バージョンを確認できませんでした。", F<Label>(f, "lbMes").Text);
+                Assert.StartsWith("最新バージョンを確認できませんでした。", Get<Label>(f, "lbMes").Text);
             }
         }
 
@@ -105,19 +92,19 @@ namespace BulkConfirm.Tests
             {
                 Assert.Equal("保険者番号と番号を入力して下さい。", Call(f, "GetEmergency"));
 
-                F<TextBox>(f, "txHokensya").Text = "39131015";
-                F<TextBox>(f, "txBango").Text = "12345678";
-                F<DateTimePicker>(f, "dtpBirth").Value = new DateTime(1948, 11, 23);
-                F<ComboBox>(f, "cbSex").SelectedIndex = 1;
-                F<RadioButton>(f, "rbKbn2").Checked = true;
-                F<CheckBox>(f, "chkDoui").Checked = true;
+                Get<TextBox>(f, "txHokensya").Text = "39131015";
+                Get<TextBox>(f, "txBango").Text = "12345678";
+                Get<DateTimePicker>(f, "dtpBirth").Value = new DateTime(1948, 11, 23);
+                Get<ComboBox>(f, "cbSex").SelectedIndex = 1;
+                Get<RadioButton>(f, "rbKbn2").Checked = true;
+                Get<CheckBox>(f, "chkDoui").Checked = true;
                 Assert.Equal("", Call(f, "GetEmergency"));
-                var items = F<ListBox>(f, "lstPdf").Items.Cast<string>().OrderBy(x => x).ToArray();
+                var items = Get<ListBox>(f, "lstPdf").Items.Cast<string>().OrderBy(x => x).ToArray();
                 Assert.Equal(new[] { "EmergencyMedication.pdf", "EmergencySummary.pdf" }, items);
-                Assert.All(items, x => Assert.StartsWith("%PDF", File.ReadAllText(Path.Combine(F<string>(f, "sPdfDir"), x))));
+                Assert.All(items, x => Assert.StartsWith("%PDF", File.ReadAllText(Path.Combine(Get<string>(f, "sPdfDir"), x))));
 
                 System.Threading.Thread.Sleep(1100);  // a new session name (it counts seconds)
-                F<TextBox>(f, "txBango").Text = "99999999";
+                Get<TextBox>(f, "txBango").Text = "99999999";
                 Assert.Equal("該当する資格情報が存在しません", Call(f, "GetEmergency"));
             }
         }
@@ -132,11 +119,11 @@ namespace BulkConfirm.Tests
                 w.SetResult("btYesNoCancel");
                 w.SetMessage("登録しますか？");
                 w.SetDefButton(MessageBoxDefaultButton.Button2);
-                var bts = F<Button[]>(w, "buttons");
+                var bts = Get<Button[]>(w, "buttons");
                 Assert.Equal(new[] { "はい", "いいえ", "キャンセル" }, bts.Select(b => b.Text));
                 Assert.Same(bts[1], w.AcceptButton);
 
-                F<CheckBox>(w, "chkBox").Checked = true;
+                Get<CheckBox>(w, "chkBox").Checked = true;
                 Call(w, "button_Click", bts[2], EventArgs.Empty);
                 Assert.Equal(new[] { 2, 1 }, new[] { w.btRtn, w.ckRtn });
             }

@@ -7,14 +7,13 @@ using Xunit;
 
 namespace BulkConfirm.Tests
 {
+    using static Reflect;
+
     /// <summary>
     /// 日レセ登録 of FormResult: 医療扶助 recipients of 202610 into the ORCA stand-in's public insurance.
     /// </summary>
     public class FujoRegistTests
     {
-        private static object Invoke(object target, string name, params object[] args) =>
-            target.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, args);
-
         // Opens FormResult on the month's result as the main list would, registers, and returns
         // name -> outcome column and the request's Regist.
         private static (Dictionary<string, string> rows, string regist, bool ok) Register(OnShikaku osk)
@@ -25,8 +24,8 @@ namespace BulkConfirm.Tests
             Program.brTable.BulkReqList.Add(br);
             using (var f = new FormResult { pUkeNo = ukeNo })
             {
-                Invoke(f, "OnLoad", EventArgs.Empty);
-                var ok = (bool)Invoke(f, "RegistOrca");
+                Call(f, "OnLoad", EventArgs.Empty);
+                var ok = (bool)Call(f, "RegistOrca");
                 var dgv = (DataGridView)typeof(FormResultBase).GetField("dgvResult", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(f);
                 var rows = dgv.Rows.Cast<DataGridViewRow>().ToDictionary(r => r.Cells[2].Value.ToString().Split('(')[0], r => r.Cells[7].Value?.ToString());
                 return (rows, br.Regist, ok);
@@ -75,7 +74,7 @@ namespace BulkConfirm.Tests
                 // another workstation opens 鈴木 陽子's public insurance and keeps it
                 var own = Program.KarteUid;
                 Program.KarteUid = "other-workstation";
-                Invoke(oc, "GetPatientKouhi", "00004", new List<Kouhi>(), true);
+                Call(oc, "GetPatientKouhi", "00004", new List<Kouhi>(), true);
                 Program.KarteUid = own;
 
                 var (rows, regist, ok) = Register(osk);

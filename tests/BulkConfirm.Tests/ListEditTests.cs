@@ -6,6 +6,8 @@ using Xunit;
 
 namespace BulkConfirm.Tests
 {
+    using static Reflect;
+
     /// <summary>
     /// Building the patient and user lists (FormEditPatientList, FormKanjaSentaku, FormPatientList)
     /// against the ORCA and WebQKAN stand-ins, and FormRequest's checks. Only paths that open no
@@ -13,32 +15,11 @@ namespace BulkConfirm.Tests
     /// </summary>
     public class ListEditTests
     {
-        private static object Call(object o, string name, params object[] args)
-        {
-            return o.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(o, args);
-        }
-
-        // an event handler taking (sender, EventArgs)
-        private static void On(object o, string handler)
-        {
-            Call(o, handler, null, EventArgs.Empty);
-        }
-
-        private static T Get<T>(object o, string name)
-        {
-            return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
-        }
-
         private static void Search(FormEditPatientList f, int how, string text)
         {
             Get<ComboBox>(f, "comboBox1").SelectedIndex = how;
             Get<TextBox>(f, "txSearch").Text = text;
             Call(f, "textBox1_KeyPress", null, new KeyPressEventArgs('\r'));
-        }
-
-        private static string[] Column(DataGridView grid, int col)
-        {
-            return grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells[col].Value.ToString()).ToArray();
         }
 
         // Saves the edited list as リスト保存 does, reads it back, and shows it in FormPatientList.

@@ -8,26 +8,13 @@ using Xunit;
 
 namespace BulkConfirm.Tests
 {
+    using static Reflect;
+
     /// <summary>
     /// The main window's jobs through FormMain's own handlers (those that open no modal dialog).
     /// </summary>
     public class MainWindowTests
     {
-        private static void On(object o, string handler, EventArgs e = null)
-        {
-            o.GetType().GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(o, new object[] { null, e ?? EventArgs.Empty });
-        }
-
-        private static T Get<T>(object o, string name)
-        {
-            return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
-        }
-
-        private static string[] Column(DataGridView grid, int col)
-        {
-            return grid.Rows.Cast<DataGridViewRow>().Select(r => (r.Cells[col].Value ?? "").ToString()).ToArray();
-        }
-
         private static void Store(params BulkReq[] reqs)
         {
             var t = new BulkReqTable();

@@ -10,43 +10,23 @@ using Xunit;
 
 namespace BulkConfirm.Tests
 {
+    using static Reflect;
+
     /// <summary>
     /// The result viewers on results fetched from the terminal stand-in, and the printed list.
     /// </summary>
     public class ResultViewTests
     {
-        private static object Invoke(object target, string name, params object[] args)
-        {
-            for (var t = target.GetType(); t != null; t = t.BaseType)
-            {
-                var m = t.GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (m != null)
-                    return m.Invoke(target, args);
-            }
-            throw new MissingMethodException(name);
-        }
-
-        private static T Field<T>(object target, string name)
-        {
-            for (var t = target.GetType(); t != null; t = t.BaseType)
-            {
-                var f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (f != null)
-                    return (T)f.GetValue(target);
-            }
-            throw new MissingFieldException(name);
-        }
-
         // Opens the viewer as ShowDialog would (its Load event), and returns its grid's rows.
         private static List<string[]> Load(Form f, string grid)
         {
-            Invoke(f, "OnLoad", EventArgs.Empty);
+            Call(f, "OnLoad", EventArgs.Empty);
             return Rows(f, grid);
         }
 
         private static List<string[]> Rows(Form f, string grid, bool visibleOnly = false)
         {
-            return Field<DataGridView>(f, grid).Rows.Cast<DataGridViewRow>().Where(r => !visibleOnly || r.Visible)
+            return Get<DataGridView>(f, grid).Rows.Cast<DataGridViewRow>().Where(r => !visibleOnly || r.Visible)
                 .Select(r => r.Cells.Cast<DataGridViewCell>().Select(c => c.Value?.ToString() ?? "").ToArray()).ToList();
         }
 
@@ -61,7 +41,7 @@ namespace BulkConfirm.Tests
                 using (var f = new FormResult { pUkeNo = ukeNo })
                 {
                     var rows = Load(f, "dgvResult");
-                    Assert.Equal("6件", Field<Label>(f, "lbKensu").Text);
+                    Assert.Equal("6件", Get<Label>(f, "lbKensu").Text);
                     Assert.Equal(new[] { "12131017", "1234567", "山田　太郎(ヤマダ　タロウ)", "男", "S25. 4. 1", "R 7. 4. 1", "", "" }, rows[0]);
                     Assert.Equal(new[] { "12116014", "1234567", "R 7.10. 1", "R 8. 9.30" }, new[] { rows[2][0], rows[2][1], rows[2][5], rows[2][6] });
                     Assert.Equal(6, rows.Count);
@@ -86,7 +66,7 @@ namespace BulkConfirm.Tests
                         "R 5.11.23", "", "R 8.10.15", "R 9.10.14", "○", "○", "○", "○", "○", "", "" }, rows[0]);
                     Assert.Equal(new[] { "0000001009", "医療扶助", "12136020", "3456782", "R 8. 7. 1" }, new[] { rows[1][0], rows[1][2], rows[1][6], rows[1][8], rows[1][10] });
 
-                    var hor = Field<List<HouOnResult>>(f, "horList")[0];
+                    var hor = Get<List<HouOnResult>>(f, "horList")[0];
                     Assert.Equal(new[] { "3", "1312345678", "1", "1" }, new[] { hor.MsHead.ReferenceClassification, hor.MsHead.MedicalInstitutionCode, hor.MsBody.PrescriptionIssueSelect, hor.MsBody.QualificationValidity });
                     Assert.Equal(new[] { "19481123", "2", "150-0001", "20261015" }, new[] { hor.Birth, hor.Sex, hor.Zip, hor.DouiFrom });
                     Assert.Equal("12345678", XElement.Parse(hor.ResultList).Element("ResultOfQualificationConfirmation").Element("InsuredIdentificationNumber").Value);
@@ -113,10 +93,10 @@ namespace BulkConfirm.Tests
                 using (var f = new FormYukoList { pUkeNo = ukeNo, pKbn = "日レセ患者資格有効性" })
                 {
                     var rows = Load(f, "dgvResList");
-                    Assert.Equal("7件", Field<Label>(f, "lbKensu").Text);
+                    Assert.Equal("7件", Get<Label>(f, "lbKensu").Text);
                     Assert.Equal(new[] { "00004", "無効（新しい資格あり）", "被保険者証（一般）", "鈴木　陽子(スズキ　ヨウコ)", "女", "H 2. 5. 5", "01130012", "1234", "567", "01", "H27. 4. 1", "R 8. 3.31", "3" }, rows[3]);
 
-                    var combo = Field<ComboBox>(f, "comboBox1");
+                    var combo = Get<ComboBox>(f, "comboBox1");
                     combo.SelectedIndex = 1; // 有効以外
                     Assert.Equal(new[] { "00003", "00004", "00005", "00006", "00007" }, Rows(f, "dgvResList", true).Select(r => r[0]));
                     combo.SelectedIndex = 2; // 無効・該当資格なし
@@ -150,7 +130,7 @@ namespace BulkConfirm.Tests
                 using (var f = new FormYukoList2 { pUkeNo = ukeNo, viewmode = 1 })
                 {
                     var rows = Load(f, "dgvResList");
-                    Assert.Equal("利用者コード", Field<DataGridView>(f, "dgvResList").Columns[0].HeaderText);
+                    Assert.Equal("利用者コード", Get<DataGridView>(f, "dgvResList").Columns[0].HeaderText);
                     Assert.Equal(new[] { "0001:限度額適用・標準負担額減額認定証", "0002:", "0003:", "0010:限度額適用区分認定証" }, rows.Select(r => r[0] + ":" + r[13]));
                 }
             }
@@ -166,15 +146,15 @@ namespace BulkConfirm.Tests
             using (var bmp = new Bitmap(1169, 827))
             using (var g = Graphics.FromImage(bmp))
             {
-                Invoke(f, "printDocument1_BeginPrint", null, new PrintEventArgs());
+                Call(f, "printDocument1_BeginPrint", null, new PrintEventArgs());
                 var perPage = new List<int>();
                 PrintPageEventArgs e;
                 do
                 {
-                    var before = Field<int>(f, "iRow");
+                    var before = Get<int>(f, "iRow");
                     e = new PrintPageEventArgs(g, new Rectangle(40, 40, 1089, 747), new Rectangle(0, 0, 1169, 827), new PageSettings());
-                    Invoke(f, "printDocument1_PrintPage", null, e);
-                    perPage.Add(Field<int>(f, "iRow") - before);
+                    Call(f, "printDocument1_PrintPage", null, e);
+                    perPage.Add(Get<int>(f, "iRow") - before);
                 } while (e.HasMorePages && perPage.Count < 20);
 
                 // every row once, full pages then the rest

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
+using System.Linq;
 using System.Windows.Forms;
 using Xunit;
 
@@ -68,7 +70,7 @@ namespace BulkConfirm.Tests
             return this;
         }
 
-        private static int FreePort()
+        public static int FreePort()
         {
             var l = new TcpListener(IPAddress.Loopback, 0);
             l.Start();
@@ -99,6 +101,47 @@ namespace BulkConfirm.Tests
             foreach (var h in hosts) h.Dispose();
             if (Environment.GetEnvironmentVariable("KEEP") == null) Clean();
             if (Directory.Exists(Root)) Directory.Delete(Root, true);
+        }
+    }
+
+    /// <summary>
+    /// Reaches a form's private handlers and controls, as the form's own events would.
+    /// </summary>
+    public static class Reflect
+    {
+        private const BindingFlags Flags = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly;
+
+        public static object Call(object o, string name, params object[] args)
+        {
+            for (var t = o.GetType(); t != null; t = t.BaseType)
+            {
+                var m = t.GetMethod(name, Flags);
+                if (m != null)
+                    return m.Invoke(o, args);
+            }
+            throw new MissingMethodException(name);
+        }
+
+        // an event handler taking (sender, EventArgs)
+        public static void On(object o, string handler, EventArgs e = null)
+        {
+            Call(o, handler, null, e ?? EventArgs.Empty);
+        }
+
+        public static T Get<T>(object o, string name)
+        {
+            for (var t = o.GetType(); t != null; t = t.BaseType)
+            {
+                var f = t.GetField(name, Flags);
+                if (f != null)
+                    return (T)f.GetValue(o);
+            }
+            throw new MissingFieldException(name);
+        }
+
+        public static string[] Column(DataGridView grid, int col)
+        {
+            return grid.Rows.Cast<DataGridViewRow>().Select(r => (r.Cells[col].Value ?? "").ToString()).ToArray();
         }
     }
 }
