@@ -162,8 +162,6 @@ namespace BulkConfirm
             this.btnRegist = new System.Windows.Forms.Button();
             this.btnYakuzai = new System.Windows.Forms.Button();
             this.btnKensin = new System.Windows.Forms.Button();
-            this.panel1 = new System.Windows.Forms.Panel();
-            this.panel1.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.dgvResult)).BeginInit();
             this.SuspendLayout();
             // 
@@ -178,23 +176,13 @@ namespace BulkConfirm
             this.登録結果.Name = "登録結果";
             this.登録結果.Width = 220;
             // 
-            // panel1（ボタンの行。フォームの下端に付ける）
-            // 
-            this.panel1.Controls.Add(this.btnKensin);
-            this.panel1.Controls.Add(this.btnYakuzai);
-            this.panel1.Controls.Add(this.btnRegist);
-            this.panel1.Dock = System.Windows.Forms.DockStyle.Bottom;
-            this.panel1.Location = new System.Drawing.Point(0, 498);
-            this.panel1.Name = "panel1";
-            this.panel1.Size = new System.Drawing.Size(984, 63);
-            this.panel1.TabIndex = 2;
-            // 
             // btnRegist
             // 
-            this.btnRegist.Location = new System.Drawing.Point(14, 0);
+            this.btnRegist.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
+            this.btnRegist.Location = new System.Drawing.Point(728, 498);
             this.btnRegist.Name = "btnRegist";
             this.btnRegist.Size = new System.Drawing.Size(118, 51);
-            this.btnRegist.TabIndex = 0;
+            this.btnRegist.TabIndex = 8;
             this.btnRegist.Text = "日レセ登録";
             this.btnRegist.UseVisualStyleBackColor = true;
             this.btnRegist.Click += new System.EventHandler(this.btnRegist_Click);
@@ -202,10 +190,11 @@ namespace BulkConfirm
             // btnYakuzai
             // 
             this.btnYakuzai.Enabled = false;
-            this.btnYakuzai.Location = new System.Drawing.Point(150, 0);
+            this.btnYakuzai.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
+            this.btnYakuzai.Location = new System.Drawing.Point(480, 498);
             this.btnYakuzai.Name = "btnYakuzai";
             this.btnYakuzai.Size = new System.Drawing.Size(118, 51);
-            this.btnYakuzai.TabIndex = 1;
+            this.btnYakuzai.TabIndex = 6;
             this.btnYakuzai.Text = "薬剤情報";
             this.btnYakuzai.UseVisualStyleBackColor = true;
             this.btnYakuzai.Click += new System.EventHandler(this.btnYakuzai_Click);
@@ -213,23 +202,30 @@ namespace BulkConfirm
             // btnKensin
             // 
             this.btnKensin.Enabled = false;
-            this.btnKensin.Location = new System.Drawing.Point(274, 0);
+            this.btnKensin.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
+            this.btnKensin.Location = new System.Drawing.Point(604, 498);
             this.btnKensin.Name = "btnKensin";
             this.btnKensin.Size = new System.Drawing.Size(118, 51);
-            this.btnKensin.TabIndex = 2;
+            this.btnKensin.TabIndex = 7;
             this.btnKensin.Text = "特定健診情報";
             this.btnKensin.UseVisualStyleBackColor = true;
             this.btnKensin.Click += new System.EventHandler(this.btnKensin_Click);
+            // 基底フォームの部品は自動スケール済みなので、追加したボタンも同じ倍率に合わせる
+            var scale = new System.Drawing.SizeF(this.CurrentAutoScaleDimensions.Width / 7F, this.CurrentAutoScaleDimensions.Height / 18F);
+            this.btnRegist.Scale(scale);
+            this.btnYakuzai.Scale(scale);
+            this.btnKensin.Scale(scale);
             // 
             // FormResult2
             // 
-            this.Controls.Add(this.panel1);
+            this.Controls.Add(this.btnRegist);
+            this.Controls.Add(this.btnYakuzai);
+            this.Controls.Add(this.btnKensin);
             this.Name = "FormResult2";
             this.Text = "訪問診療 同意済資格確認結果";
             this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.FormResult2_FormClosed);
             this.Load += new System.EventHandler(this.FormResult2_Load);
             ((System.ComponentModel.ISupportInitialize)(this.dgvResult)).EndInit();
-            this.panel1.ResumeLayout(false);
             this.ResumeLayout(false);
 
         }
@@ -238,6 +234,5 @@ namespace BulkConfirm
         private System.Windows.Forms.Button btnRegist;
         private System.Windows.Forms.Button btnYakuzai;
         private System.Windows.Forms.Button btnKensin;
-        private System.Windows.Forms.Panel panel1;
     }
 }

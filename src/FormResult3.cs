@@ -128,7 +128,6 @@ namespace BulkConfirm
         {
             this.登録結果 = new System.Windows.Forms.DataGridViewTextBoxColumn();
             this.button1 = new System.Windows.Forms.Button();
-            this.groupBox1.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.dgvResult)).BeginInit();
             this.SuspendLayout();
             // 
@@ -145,25 +144,26 @@ namespace BulkConfirm
             // 
             // groupBox1
             // 
-            this.groupBox1.Controls.Add(this.button1);
             this.groupBox1.Text = "訪問看護 同意済資格確認結果";
             // 
             // button1
             // 
-            this.button1.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
-            this.button1.Location = new System.Drawing.Point(808, 18);
+            this.button1.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
+            this.button1.Location = new System.Drawing.Point(728, 498);
             this.button1.Name = "button1";
-            this.button1.Size = new System.Drawing.Size(130, 32);
-            this.button1.TabIndex = 4;
+            this.button1.Size = new System.Drawing.Size(118, 51);
+            this.button1.TabIndex = 8;
             this.button1.Text = "WebQKAN登録";
             this.button1.UseVisualStyleBackColor = true;
             this.button1.Click += new System.EventHandler(this.button1_Click);
+            // 基底フォームの部品は自動スケール済みなので、追加したボタンも同じ倍率に合わせる
+            this.button1.Scale(new System.Drawing.SizeF(this.CurrentAutoScaleDimensions.Width / 7F, this.CurrentAutoScaleDimensions.Height / 18F));
             // 
             // FormResult3
             // 
+            this.Controls.Add(this.button1);
             this.Name = "FormResult3";
             this.Text = "訪問看護 同意済資格確認結果";
-            this.groupBox1.ResumeLayout(false);
             ((System.ComponentModel.ISupportInitialize)(this.dgvResult)).EndInit();
             this.ResumeLayout(false);
 
