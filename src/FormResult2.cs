@@ -53,7 +53,8 @@ namespace BulkConfirm
             btnKensin.Enabled = Chosen()?.hor.Tokken == true;
         }
 
-        // 資格（保険証）のどれかで日レセの患者を探し、その患者番号を返す。いなければ""
+        // 資格（保険証）のどれかで日レセの患者を探し、その患者番号を返す。
+        // どの保険証とも合わなければ（医療扶助や別の保険証で登録された患者）氏名・生年月日・性別で探す。いなければ""
         private static string FindOrca(OrcaConnect oc, HouOnResult hor)
         {
             foreach (var ht in hor.Hoken)
@@ -62,7 +63,8 @@ namespace BulkConfirm
                 if (pts.Count > 0)
                     return pts[0].PtID;
             }
-            return "";
+            var pl = oc.GetPatient(hor.Name, StrUty.GetSeireki(hor.Birth, "yyyy-MM-dd"), hor.Sex);
+            return pl.Count > 0 ? pl[0].PtID : "";
         }
 
         /// <summary>

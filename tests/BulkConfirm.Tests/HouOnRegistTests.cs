@@ -48,6 +48,19 @@ namespace BulkConfirm.Tests
                 Assert.Contains(faces, x => x.Contains("<InsurerNumber>39131015</InsurerNumber>") && x.Contains("<InsuredIdentificationNumber>12345678<"));
                 Assert.Contains(faces, x => x.Contains("<InsurerNumber>12136020</InsurerNumber>") && x.Contains("<InsuredIdentificationNumber>3456782<"));
                 Assert.Equal("登録済", new BulkReqTable().BulkReqList.Single().Regist);
+
+                // 渡辺 健 is ORCA's 00008 with only a 生活保護 public insurance, not his A1 card: found, never added
+                var ukeNo2 = osk.CreateHomonRequest("20261201", "20261231");
+                Assert.True(osk.CreateHomonResultRequest(ukeNo2).Checked);
+                using (var f = new FormResult2 { pUkeNo = ukeNo2 })
+                {
+                    Raise(f, "OnLoad", EventArgs.Empty);
+                    Assert.True(f.RegistOrca());
+                    Assert.True(f.RegistOrca());
+                    Assert.Equal("既存患者・取込ファイル作成", C<DataGridView>(f, "dgvResult").Rows[0].Cells["登録結果"].Value);
+                }
+                using (var oc = new OrcaConnect())
+                    Assert.Single(oc.GetPatient("1960-09-09", "1"));
             }
         }
 
@@ -76,6 +89,10 @@ namespace BulkConfirm.Tests
                     Assert.Equal("", f.GetPdf(false));
                     Assert.True(File.Exists(Path.Combine(a.PDFDir, $"佐藤　花子_薬剤・診療情報_00002_{DateTime.Now:yyyyMMdd}.PDF")));
                     Assert.Equal("閲覧同意情報が存在しません", f.GetPdf(true));
+                    // 山田 太郎 is ORCA's 00001 with only a 生活保護 public insurance: his PDF keeps that number
+                    dgv.CurrentCell = dgv.Rows[0].Cells[0];
+                    Assert.Equal("", f.GetPdf(false));
+                    Assert.True(File.Exists(Path.Combine(a.PDFDir, $"山田　太郎_薬剤・診療情報_00001_{DateTime.Now:yyyyMMdd}.PDF")));
 
                     Assert.NotEmpty(Directory.GetFiles(a.ResDir, "*.pdf"));
                     Raise(f, "OnFormClosed", new FormClosedEventArgs(CloseReason.UserClosing));
