@@ -173,17 +173,19 @@ namespace BulkConfirm
                         {
                             foreach (var xHoken in xItem.Descendants("ResultOfQualificationConfirmation"))
                             {
-                                // The Qkan branch never sets HokenKbn and always reads the
-                                // InsuredCard dates, with no "A1" case.
                                 var hInfo = new HokenInfo
                                 {
+                                    HokenKbn = StrUty.GetValue(xHoken.Descendants("InsuredCardClassification")),
                                     HokensyaNo = StrUty.GetValue(xHoken.Descendants("InsurerNumber")),
                                     Kigo = StrUty.GetValue(xHoken.Descendants("InsuredCardSymbol")),
                                     Bango = StrUty.GetValue(xHoken.Descendants("InsuredIdentificationNumber")),
-                                    Eda = StrUty.GetValue(xHoken.Descendants("InsuredBranchNumber")),
-                                    ShikakuFrom = StrUty.GetValue(xHoken.Descendants("InsuredCardValidDate")),
-                                    ShikakuTo = StrUty.GetValue(xHoken.Descendants("InsuredCardExpirationDate"))
+                                    Eda = StrUty.GetValue(xHoken.Descendants("InsuredBranchNumber"))
                                 };
+                                // As in ReadResultOrca, card class "A1" takes its period from the
+                                // MedicalTicket dates and every other class from the InsuredCard dates.
+                                var sDates = hInfo.HokenKbn == "A1" ? "MedicalTicket" : "InsuredCard";
+                                hInfo.ShikakuFrom = StrUty.GetValue(xHoken.Descendants(sDates + "ValidDate"));
+                                hInfo.ShikakuTo = StrUty.GetValue(xHoken.Descendants(sDates + "ExpirationDate"));
                                 hInfo.GentekiKbn = StrUty.GetValue(xHoken.Descendants("LimitApplicationCertificateClassification"));
                                 hInfo.ToksituKbn = StrUty.GetValue(xHoken.Descendants("SpecificDiseasesCertificateClassification"));
                                 hou.Hoken.Add(hInfo);

@@ -131,7 +131,10 @@ namespace BulkConfirm.Tests
                 {
                     var rows = Load(f, "dgvResList");
                     Assert.Equal("利用者コード", Get<DataGridView>(f, "dgvResList").Columns[0].HeaderText);
-                    Assert.Equal(new[] { "0001:限度額適用・標準負担額減額認定証", "0002:", "0003:", "0010:限度額適用区分認定証" }, rows.Select(r => r[0] + ":" + r[13]));
+                    // each row's 区分; the 医療扶助 card's period from its medical ticket
+                    Assert.Equal(new[] { "0001|被保険者証（一般）|R 7. 8. 1||限度額適用・標準負担額減額認定証", "0002|被保険者証（一般）|R 6. 4. 1||",
+                        "0003|医療扶助|R 7.10. 1|R 8. 9.30|", "0010|被保険者証（一般）|R 4. 4. 1||限度額適用区分認定証" },
+                        rows.Select(r => string.Join("|", r[0], r[2], r[10], r[11], r[13])));
                 }
             }
         }
