@@ -54,9 +54,18 @@ namespace BulkConfirm
         {
             var g = e.Graphics;
             var m = e.MarginBounds;
+            // プリンタへはポイント単位で描き、文字の大きさもその単位（World）で指定する
+            // （Monoのプリンタ出力では、1/100インチ単位だと文字の位置だけがずれ、ポイント指定の文字は大きく出る）
+            var unit = GraphicsUnit.Point;
+            if (!printDocument1.PrintController.IsPreview)
+            {
+                g.PageUnit = GraphicsUnit.Point;
+                m = Rectangle.Round(new RectangleF(m.X * 0.72F, m.Y * 0.72F, m.Width * 0.72F, m.Height * 0.72F));
+                unit = GraphicsUnit.World;
+            }
             iPage++;
-            using (var fTitle = new Font(Font.FontFamily, 14F, FontStyle.Bold))
-            using (var f = new Font(Font.FontFamily, 8F))
+            using (var fTitle = new Font(Font.FontFamily, 14F, FontStyle.Bold, unit))
+            using (var f = new Font(Font.FontFamily, 8F, FontStyle.Regular, unit))
             {
                 // タイトル、印刷日時とページ
                 float y = m.Top;
@@ -107,6 +116,8 @@ namespace BulkConfirm
 
         private void btnPrint_Click(object sender, EventArgs e)
         {
+            // プレビューが描いた後、Monoはプレビュー用の印刷コントローラを残すので、プリンタへ出すコントローラで印刷する
+            printDocument1.PrintController = new StandardPrintController();
             printDocument1.Print();
         }
 
