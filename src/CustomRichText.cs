@@ -92,7 +92,7 @@ namespace BulkConfirm
             using (var graphics = CreateGraphics())
             {
                 return TextRenderer.MeasureText(graphics, Text,
-                	Font, proposedSize, TextFormatFlags.Default);
+                	Font, proposedSize, TextFormatFlags.WordBreak);
             }
         }
         
@@ -102,8 +102,9 @@ namespace BulkConfirm
             int borderBoxWidth = ClientRectangle.Right - 1;
 			int borderBoxHeight = ClientRectangle.Bottom - 1;
 
-			Pen p = new Pen(Color.Black);
-			CreateGraphics().DrawRectangle(p, new Rectangle(0, 0, borderBoxWidth, borderBoxHeight));
+			using (Pen p = new Pen(Color.Black))
+			using (Graphics g = CreateGraphics())
+				g.DrawRectangle(p, new Rectangle(0, 0, borderBoxWidth, borderBoxHeight));
         }
     }
 }

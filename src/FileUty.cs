@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Xml;
 using System.Xml.Linq;
@@ -153,14 +154,14 @@ namespace BulkConfirm
             bool sts = true;
             try
             {
-                // sFile is not used by the loop below; every file in sResFolder is deleted, not
-                // only the matching request or result pair.
+                // Only the answer's own files (any extension) and its request's are deleted; other
+                // answers in sResFolder stay.
                 string sFile = Path.GetFileNameWithoutExtension(sResFilePath).Replace("res_", "req_");
 
                 // Directory.GetFiles returns full paths, so the Combine below returns file
                 // unchanged. A failure on one file is logged and the loop goes on; the return is
                 // false if any delete failed.
-                foreach (string file in Directory.GetFiles(sResFolder))
+                foreach (string file in Directory.GetFiles(sResFolder).Where(f => Path.GetFileNameWithoutExtension(f) == sFile || Path.GetFileNameWithoutExtension(f) == Path.GetFileNameWithoutExtension(sResFilePath)))
                 {
                     string sRetFilePath = Path.Combine(sResFolder, file);
                     try

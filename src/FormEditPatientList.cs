@@ -22,6 +22,8 @@ namespace BulkConfirm
 
         private bool bSave = true;
 
+        private int iKbn = -1;    // cbKbn の表示中リスト
+
         private SetDoc sd = new SetDoc();
 
         private string USER = "患者";
@@ -139,12 +141,19 @@ namespace BulkConfirm
         private void cbKbn_SelectedIndexChanged(object sender, EventArgs e)
         {
             // bSave is true while the grid matches the stored list. Any unsaved additions or
-            // removals need confirmation before the reload throws them away.
-            if (!this.bSave && MessageBox.Show("保存されていない編集中リストは編集前の状態に戻りますが宜しいですか？", "リスト編集", MessageBoxButtons.YesNo) !=
-                DialogResult.Yes)
+            // removals need confirmation before the reload throws them away; without it the combo
+            // goes back to the kind shown.
+            if (this.cbKbn.SelectedIndex == this.iKbn)
             {
                 return;
             }
+            if (!this.bSave && MessageBox.Show("保存されていない編集中リストは編集前の状態に戻りますが宜しいですか？", "リスト編集", MessageBoxButtons.YesNo) !=
+                DialogResult.Yes)
+            {
+                this.cbKbn.SelectedIndex = this.iKbn;
+                return;
+            }
+            this.iKbn = this.cbKbn.SelectedIndex;
 
             // Switching the list kind replaces both the table and the grid with that kind's stored
             // list.
@@ -666,7 +675,7 @@ namespace BulkConfirm
             foreach (var AddPt in yoyakuPtList)
             {
                 // Appointment patients already on the list are skipped without a message.
-                if (!this.ptt.ArrayPTList.Exists(x => x.ID == AddPt.ID))
+                if (!this.ptt.ArrayPTList.Exists(x => x.ID == AddPt.ID) && this.ptt.ArrayPTList.Count < MAXCOUNT)
                 {
                     var pid = AddPt.PtID;
                     var name = $"{AddPt.Name}({AddPt.Kana})";
@@ -816,8 +825,9 @@ namespace BulkConfirm
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                MessageBox.Show("CSVファイルを読み込めませんでした\r\n" + ex.Message, "CSVファイルからの日レセ患者追加");
             }
         }
 

@@ -54,7 +54,7 @@ namespace BulkConfirm
                         QualificationValidity = Val(xItem, "QualificationValidity")
                     },
                     // CreateFaceXMLがそのまま書き出すResultList要素
-                    ResultList = StrUty.GetValue(xItem.Element("ResultList"), "")
+                    ResultList = xItem.Element("ResultList")?.ToString() ?? ""
                 };
                 foreach (var xCard in xItem.Descendants("ResultOfQualificationConfirmation"))
                 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Net.NetworkInformation;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
@@ -1133,7 +1134,8 @@ namespace BulkConfirm {
 				// messages and a tick could otherwise start a second pass. InitTimer restarts it
 				// only after a successful pass.
 				this.timer1.Stop();
-				foreach (BulkReq br in Program.brTable.BulkReqList) {
+				// A copy is walked, since the rows can be deleted while a query pumps messages.
+				foreach (BulkReq br in Program.brTable.BulkReqList.ToArray()) {
 					if(br != null && !br.Checked) {
 						string ukeNo = br.UkeNo;
 						string p = System.IO.Path.Combine(Application.StartupPath, "result", ukeNo);
@@ -1273,6 +1275,13 @@ namespace BulkConfirm {
 							else if (br.Kbn == "オンライン診療") {
 								ret = osk.CreateOnsinResultRequest(ukeNo);
 							}
+							//資格有効性
+							else if (br.Kbn == "日レセ患者資格有効性" || br.Kbn == "WebQKAN資格有効性") {
+								ret = osk.CreateYukoCheckResultRequest(ukeNo);
+							}
+							else if (br.Kbn == "訪問診療資格有効性" || br.Kbn == "訪問看護資格有効性") {
+								ret = osk.CreateHoumonYukoCheckResultRequest(ukeNo);
+							}
 							if (ret != null) {
 								br.Result = ret.Result;
 								Program.brTable.Save();
@@ -1288,6 +1297,14 @@ namespace BulkConfirm {
 									}
 									else if (br.Kbn == "訪問看護") {
 										using (FormResult3 frm = new FormResult3()) {
+											frm.pUkeNo = ukeNo;
+											frm.ShowDialog();
+										}
+									}
+									else if (br.Kbn.EndsWith("資格有効性")) {
+										using (FormYukoList frm = br.Kbn == "訪問診療資格有効性" || br.Kbn == "訪問看護資格有効性" ? new FormYukoList2() : new FormYukoList()) {
+											frm.viewmode = br.Kbn == "WebQKAN資格有効性" || br.Kbn == "訪問看護資格有効性" ? 1 : 0;
+											frm.pKbn = br.Kbn;
 											frm.pUkeNo = ukeNo;
 											frm.ShowDialog();
 										}
@@ -1394,7 +1411,7 @@ namespace BulkConfirm {
 
 		private void 結果問合せSToolStripMenuItem_Click(object sender, EventArgs e) {
 			BulkReq br = Program.GetCurrentBR();
-			if(br != null && !br.Checked) {
+			if(this.dgvReqList.SelectedRows.Count > 0 && br != null && !br.Checked) {
 				//結果問い合わせ
 				this.ShowMessage("", string.Format("受付番号[{0}]の結果問い合わせ中です．．．", br.UkeNo));
 				this.Cursor = Cursors.WaitCursor;

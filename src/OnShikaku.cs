@@ -206,6 +206,7 @@ namespace BulkConfirm
 
                         //一時フォルダにzip解凍
                         string TempFolder = Path.Combine(Path.GetTempPath(), "BKCON");
+                        if (Directory.Exists(TempFolder)) Directory.Delete(TempFolder, true);   // 例外で残った前回の展開分
                         ZipFile.ExtractToDirectory(ResFile, TempFolder, encoding);
 
                         //一時フォルダのXMLから取得結果読込
@@ -454,6 +455,7 @@ namespace BulkConfirm
 
                         //一時フォルダにzip解凍
                         string TempFolder = Path.Combine(Path.GetTempPath(), "BKCON");
+                        if (Directory.Exists(TempFolder)) Directory.Delete(TempFolder, true);   // 例外で残った前回の展開分
                         ZipFile.ExtractToDirectory(ResFile, TempFolder, encoding);
 
                         //一時フォルダのXMLから取得結果読込
@@ -697,6 +699,7 @@ namespace BulkConfirm
 
                         //一時フォルダにzip解凍
                         string TempFolder = Path.Combine(Path.GetTempPath(), "BKCON");
+                        if (Directory.Exists(TempFolder)) Directory.Delete(TempFolder, true);   // 例外で残った前回の展開分
                         ZipFile.ExtractToDirectory(ResFile, TempFolder, encoding);
 
                         //一時フォルダのXMLから取得結果読込
@@ -1175,6 +1178,7 @@ namespace BulkConfirm
 
                         //一時フォルダにzip解凍
                         string TempFolder = Path.Combine(Path.GetTempPath(), "BKCON");
+                        if (Directory.Exists(TempFolder)) Directory.Delete(TempFolder, true);   // 例外で残った前回の展開分
                         ZipFile.ExtractToDirectory(ResFile, TempFolder, encoding);
 
                         //一時フォルダのXMLから取得結果読込
@@ -1557,6 +1561,7 @@ namespace BulkConfirm
 
                         //一時フォルダにzip解凍
                         string TempFolder = Path.Combine(Path.GetTempPath(), "BKCON");
+                        if (Directory.Exists(TempFolder)) Directory.Delete(TempFolder, true);   // 例外で残った前回の展開分
                         ZipFile.ExtractToDirectory(ResFile, TempFolder, encoding);
 
                         //一時フォルダのXMLから取得結果読込
@@ -1896,6 +1901,7 @@ namespace BulkConfirm
 
                         //一時フォルダにzip解凍
                         string TempFolder = Path.Combine(Path.GetTempPath(), "BKCON");
+                        if (Directory.Exists(TempFolder)) Directory.Delete(TempFolder, true);   // 例外で残った前回の展開分
                         ZipFile.ExtractToDirectory(ResFile, TempFolder, encoding);
 
                         //一時フォルダのXMLから取得結果読込
@@ -2827,6 +2833,7 @@ namespace BulkConfirm
 
                         //一時フォルダにzip解凍
                         string TempFolder = Path.Combine(Path.GetTempPath(), "BKCON");
+                        if (Directory.Exists(TempFolder)) Directory.Delete(TempFolder, true);   // 例外で残った前回の展開分
                         ZipFile.ExtractToDirectory(sResFile, TempFolder, encoding);
 
                         //一時フォルダのファイルから取得結果読込

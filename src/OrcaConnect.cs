@@ -926,6 +926,14 @@ namespace BulkConfirm
                             SetPatientKouhi(sPtid, new List<Kouhi>());
                             body = GetRequest_KouhiData("03", sPtid, true);
                             result = GetWebResponse(baseUrl, body);
+                            if (StrUty.NotEmpty(result))
+                            {
+                                doc.Load(new StringReader(result));
+                                if (GetInnerText(doc.DocumentElement, "/xmlio2/patientmodv3res2/Api_Result") == "000")
+                                {
+                                    msg = "OK";
+                                }
+                            }
                         }
                     }
                     catch (Exception ex)
@@ -1738,10 +1746,8 @@ namespace BulkConfirm
                 // 保健医療番号部分は記録しない
                 string sWork = sRetData;
                 XmlDocument doc3 = new XmlDocument();
-                // If the body is not well-formed XML, this Load throws after the request has
-                // already succeeded. When tracing is on, that throw discards the response the
-                // caller would have received.
-                doc3.Load(new StringReader(sWork));
+                // A body that is not well-formed XML is returned as it is, untraced.
+                try { doc3.Load(new StringReader(sWork)); } catch (XmlException) { return sRetData; }
                 XmlNode node2 = doc3.SelectSingleNode("//Patient_Information");
                 if (node2 != null)
                 {

@@ -384,7 +384,7 @@ namespace BulkConfirm
 
                 string strBody = "<data>\r\n";
                 strBody += "  <iryopatientinfv2req type=\"record\">\r\n";
-                strBody += "    <Patient_Id type=\"integer\">" + XmlText(sPtid) + "</Patient_Id>>\r\n";
+                strBody += "    <Patient_Id type=\"integer\">" + XmlText(sPtid) + "</Patient_Id>\r\n";
                 strBody += "  </iryopatientinfv2req>\r\n";
                 strBody += "</data>";
 
@@ -600,28 +600,28 @@ namespace BulkConfirm
                     XmlDocument doc = new XmlDocument();
                     doc.Load(new StringReader(strResult));
                     XmlNode node = doc.DocumentElement;
-                    string sResult = GetInnerText(node, "/xmlio2/patientaddres/Api_Result");
+                    string sResult = GetInnerText(node, "/xmlio2/patientmodres/Api_Result");
                     if (sResult == "0000")
                     {
                         errStr = "OK";
-                        qku.Patient_Id = GetInnerText(node, "/xmlio2/patientaddres/Patient_Id");
-                        qku.Update_Key = GetInnerText(node, "/xmlio2/patientaddres/Update_Key");
+                        qku.Patient_Id = GetInnerText(node, "/xmlio2/patientmodres/Patient_Id");
+                        qku.Update_Key = GetInnerText(node, "/xmlio2/patientmodres/Update_Key");
                     }
                     else
                     {
-                        //エラー、警告はxmlio2/patientaddres/Api_Result_Message
-                        errStr = GetInnerText(node, "/xmlio2/patientaddres/Api_Result_Message");
-                        sResult = GetInnerText(node, "/xmlio2/patientaddres/Patient_Warning_Information/Patient_Warning_Info/Patient_Warning_Info_child/Patient_Warning");
+                        //エラー、警告はxmlio2/patientmodres/Api_Result_Message
+                        errStr = GetInnerText(node, "/xmlio2/patientmodres/Api_Result_Message");
+                        sResult = GetInnerText(node, "/xmlio2/patientmodres/Patient_Warning_Information/Patient_Warning_Info/Patient_Warning_Info_child/Patient_Warning");
                         if (StrUty.NotEmpty(sResult) && sResult != "000")
                         {
                             //警告はPatient_Warning_Information/Patient_Warning_Info/Patient_Warning_Info_child/Patient_Warning_Message
-                            errStr = GetInnerText(node, "/xmlio2/patientaddres/Patient_Warning_Information/Patient_Warning_Info/Patient_Warning_Info_child/Patient_Warning_Message");
+                            errStr = GetInnerText(node, "/xmlio2/patientmodres/Patient_Warning_Information/Patient_Warning_Info/Patient_Warning_Info_child/Patient_Warning_Message");
                         }
 
-                        sResult = GetInnerText(node, "/xmlio2/patientaddres/Patient_Message_Information/Patient_Message_Info/Patient_Message_Info_child/Patient_Result");
+                        sResult = GetInnerText(node, "/xmlio2/patientmodres/Patient_Message_Information/Patient_Message_Info/Patient_Message_Info_child/Patient_Result");
                         if (StrUty.NotEmpty(sResult) && sResult != "000")
                         {
-                            errStr = GetInnerText(node, "/xmlio2/patientaddres/Patient_Message_Information/Patient_Message_Info/Patient_Message_Info_child/Patient_Result_Message");
+                            errStr = GetInnerText(node, "/xmlio2/patientmodres/Patient_Message_Information/Patient_Message_Info/Patient_Message_Info_child/Patient_Result_Message");
                         }
                         ErrorLog.Write(errStr);
                     }

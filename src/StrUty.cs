@@ -452,15 +452,15 @@ namespace BulkConfirm
 
             try
             {
-                // Sentinel inputs pass through GetSeireki unchanged, so "00000000" and "99999999"
-                // count as valid dates here. "99991231" also passes, through the final TryParse.
+                // Sentinel inputs pass through GetSeireki unchanged, so "00000000", "99999999"
+                // and "99991231" count as valid dates here.
                 string sDate = GetSeireki(sValue, "yyyy-MM-dd");
                 if (IsEmpty(sDate))
                 {
                     return false;
                 }
 
-                if (sDate == "00000000" || sDate == "99999999")
+                if (sDate == "00000000" || sDate == "99999999" || sDate == "99991231")
                 {
                     return true;
                 }
@@ -697,9 +697,9 @@ namespace BulkConfirm
                 //5桁 国保          / 6桁->国保
                 //6桁 健保＋法別番号 / 67 後期 / 39 退職
                 sHoken = sHoken.Trim();
-                // Length is checked before the prefixes, so a six-character number starting with
-                // "67" or "39" is still type "2".
-                if (sHoken.Length == 6)
+                // Length is checked before the prefixes, so a five- or six-character number
+                // starting with "67" or "39" is still type "2".
+                if (sHoken.Length == 5 || sHoken.Length == 6)
                 {
                     sRet = "2";
                 }
@@ -1276,9 +1276,7 @@ namespace BulkConfirm
             {
                 if (elem != null)
                 {
-                    // This overload returns the element's XML markup, not its Value as the
-                    // one-argument overload does.
-                    sRet = elem.ToString().Trim();
+                    sRet = elem.Value.ToString().Trim();
                 }
             }
             catch
@@ -1340,11 +1338,10 @@ namespace BulkConfirm
 
             try
             {
-                // TryParse already stores the value, so the second Parse repeats it. A failed
-                // TryParse sets iRet to 0, not iDefault.
-                if (NotEmpty(sValue) && int.TryParse(sValue, out iRet))
+                // TryParse writes its own variable, so a failed parse keeps iDefault.
+                if (NotEmpty(sValue) && int.TryParse(sValue, out int iWork))
                 {
-                    iRet = int.Parse(sValue);
+                    iRet = iWork;
                 }
             }
             catch

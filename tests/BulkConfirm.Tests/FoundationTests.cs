@@ -128,7 +128,16 @@ namespace BulkConfirm.Tests
             {
                 string xml = "<?xml version=\"1.0\" encoding=\"UTF-8\"?><XmlMsg><MessageHeader><ProcessExecutionTime>20261201100000</ProcessExecutionTime><SegmentOfResult>1</SegmentOfResult></MessageHeader>" +
                              "<MessageBody><ReceptionNumber>555</ReceptionNumber><ProcessingResultStatus>1</ProcessingResultStatus><NumberOfProcessingResult>2</NumberOfProcessingResult></MessageBody></XmlMsg>";
-                string zip = Path.Combine(env.Settings.appSettings.ResDir, "OQSmutic02res_KEY1.zip");
+                string res = env.Settings.appSettings.ResDir;
+                // an answer that cannot be read, and another request's answer not yet read
+                using (var z = ZipFile.Open(Path.Combine(res, "OQSmutic02res_KEY0.zip"), ZipArchiveMode.Create))
+                using (var w = new StreamWriter(z.CreateEntry("broken.xml").Open()))
+                    w.Write("<XmlMsg>");
+                File.WriteAllText(Path.Combine(res, "OQSmutic01res_OTHER.xml"), xml);
+                using (var osk = new OnShikaku())
+                    Assert.Null(osk.WatchFujoResultCheck("KEY0"));
+
+                string zip = Path.Combine(res, "OQSmutic02res_KEY1.zip");
                 using (var z = ZipFile.Open(zip, ZipArchiveMode.Create))
                 using (var w = new StreamWriter(z.CreateEntry("OQSmutic02res_KEY1.xml").Open(), new UTF8Encoding(false)))
                     w.Write(xml);
@@ -140,6 +149,8 @@ namespace BulkConfirm.Tests
                     Assert.True(br.Checked);
                 }
                 Assert.True(File.Exists(Path.Combine(System.Windows.Forms.Application.StartupPath, "result", "555", "OQSmutic02res_KEY1.xml")));
+                Assert.False(File.Exists(zip));
+                Assert.True(File.Exists(Path.Combine(res, "OQSmutic01res_OTHER.xml")));
 
                 using (var z = ZipFile.Open(Path.Combine(env.Settings.appSettings.ResDir, "OQSmutic02res_KEY3.zip"), ZipArchiveMode.Create))
                 using (var w = new StreamWriter(z.CreateEntry("e.xml").Open(), new UTF8Encoding(false)))

@@ -61,6 +61,11 @@ namespace BulkConfirm.Tests
                 // the entry that ended on 2026-09-30 now runs on
                 Assert.Equal("1:012:12131017:3456789:2026-01-01:9999-12-31", Kouhi(oc, "00008"));
                 Assert.Empty(oc.GetHaitaList().Cast<System.Xml.XmlNode>());
+
+                // a release refused at first (nothing updated under the lock) and done on its retry
+                Call(oc, "GetPatientKouhi", "00001", new List<Kouhi>(), true);
+                Assert.Equal("OK", Call(oc, "PatientHaitaKaijo", "00001"));
+                Assert.Empty(oc.GetHaitaList().Cast<System.Xml.XmlNode>());
             }
         }
 

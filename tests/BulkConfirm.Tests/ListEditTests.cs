@@ -52,6 +52,12 @@ namespace BulkConfirm.Tests
                 Assert.Equal(ids, Column(grid, 5));
                 Assert.Equal(new object[] { "佐藤　花子(サトウ　ハナコ)", "女" }, new[] { grid.Rows[1].Cells[2].Value, grid.Rows[1].Cells[3].Value });
 
+                // another kind, and No to discarding the unsaved list: the list and its kind stay
+                var kind = Get<ComboBox>(f, "cbKbn");
+                Assert.Single(Answering(DialogResult.No, () => kind.SelectedIndex = 2));
+                Assert.Equal(0, kind.SelectedIndex);
+                Assert.Equal(ids, Column(grid, 5));
+
                 On(f, "btnAll_Click");
                 Assert.All(Column(grid, 0), v => Assert.Equal("True", v));
                 SavedAndShown(f, 0, ids, "患者番号");

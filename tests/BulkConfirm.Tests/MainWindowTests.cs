@@ -55,7 +55,7 @@ namespace BulkConfirm.Tests
         {
             using (var env = new TestEnv().StartHosts())
             {
-                string fujo, qkan, homon, fetched;
+                string fujo, qkan, homon, fetched, shown;
                 using (var osk = new OnShikaku())
                 using (var qc = new QkanConnect())
                 {
@@ -64,26 +64,39 @@ namespace BulkConfirm.Tests
                     qkan = osk.CreateYukoCheckQkanRequest(qc.GetPtList("", ref Program.qut));
                     fetched = osk.CreateFujoRequest("202610");
                     osk.CreateFujoResultRequest(fetched);   // its result folder is there already
+                    System.Threading.Thread.Sleep(1100);    // a new session name (it counts seconds)
+                    shown = osk.CreateYukoCheckQkanRequest(qc.GetPtList("", ref Program.qut));
                 }
                 Store(new BulkReq("d", "医療扶助", "", "", "", "未", fujo),
                       new BulkReq("d", "WebQKAN資格有効性", "", "", "", "", qkan),
                       new BulkReq("d", "訪問看護", "", "", "", "未", homon),
-                      new BulkReq("d", "医療扶助", "", "", "", "未", fetched));
+                      new BulkReq("d", "医療扶助", "", "", "", "未", fetched),
+                      new BulkReq("d", "WebQKAN資格有効性", "", "", "", "", shown));
                 env.Settings.appSettings.IntervalMin = 1;
                 env.Settings.Save();
                 using (var f = new FormMain())
                 {
                     On(f, "FormMain_Load");
-                    Program.brInt = 1;
-                    On(f, "結果問合せSToolStripMenuItem_Click");
+                    var grid = Get<DataGridView>(f, "dgvReqList");
                     var list = Program.brTable.BulkReqList;
-                    Assert.Equal(new[] { false, true, false, false }, list.Select(x => x.Checked));
+                    // with no row selected the row menu queries nothing
+                    On(f, "結果問合せSToolStripMenuItem_Click");
+                    Assert.Equal("", list[0].Result);
+
+                    grid.Rows[1].Selected = true;
+                    On(f, "結果問合せSToolStripMenuItem_Click");
+                    Assert.Equal(new[] { false, true, false, false, false }, list.Select(x => x.Checked));
                     Assert.StartsWith("取得済み(", list[1].Result);
+
+                    // 結果表示 of a validity request not yet fetched fetches it and shows its list
+                    grid.Rows[4].Selected = true;
+                    Assert.Equal(new[] { "FormYukoList:資格有効性結果" }, Answering(DialogResult.Cancel, () => On(f, "button1_Click")));
+                    Assert.StartsWith("取得済み(", list[4].Result);
 
                     for (int i = 0; i < 60; i++)
                         On(f, "timer1_Tick");
                     Assert.All(list, x => Assert.True(x.Checked));
-                    Assert.Equal(new[] { "取得済み(", "取得済み(", "取得済み(", "" },
+                    Assert.Equal(new[] { "取得済み(", "取得済み(", "取得済み(", "", "取得済み(" },
                         Column(Get<DataGridView>(f, "dgvReqList"), 4).Select(x => x.Length > 5 ? x.Substring(0, 5) : x));
                     Assert.True(Directory.Exists(Path.Combine(Application.StartupPath, "result", homon)));
                 }

@@ -139,6 +139,29 @@ namespace BulkConfirm.Tests
             throw new MissingFieldException(name);
         }
 
+        // Runs act; each modal window that opens meanwhile (a message box, a dialog) is closed
+        // with answer. Returns them as "type:title".
+        public static List<string> Answering(DialogResult answer, Action act)
+        {
+            var seen = new List<Form>();
+            var names = new List<string>();
+            using (var t = new Timer { Interval = 100 })
+            {
+                t.Tick += (s, e) =>
+                {
+                    foreach (var f in Application.OpenForms.Cast<Form>().Where(x => x.Modal && !seen.Contains(x)).ToList())
+                    {
+                        seen.Add(f);
+                        names.Add(f.GetType().Name + ":" + f.Text);
+                        f.DialogResult = answer;
+                    }
+                };
+                t.Start();
+                act();
+            }
+            return names;
+        }
+
         public static string[] Column(DataGridView grid, int col)
         {
             return grid.Rows.Cast<DataGridViewRow>().Select(r => (r.Cells[col].Value ?? "").ToString()).ToArray();
