@@ -49,38 +49,29 @@ namespace BulkConfirm
                 using (new WriteTrace("委託先資格情報の一括取得要求", MethodBase.GetCurrentMethod().Name))
                 {
                     //要求ヘッダ
-                    (string, string) keyData = this.GetKeyData();
-                    string session = keyData.Item1;
-                    string key = keyData.Item2;
+                    var (session, key) = this.GetKeyData();
                     string sReqFile = "OQSmutic01req_" + session + ".xml";
 
                     //医療機関コード
                     string HospCode = this.sd.appSettings.HospCode;
-                    XElement MsHead = new XElement("MessageHeader", (object)new XElement("MedicalInstitutionCode", (object)HospCode), (object)new XElement("ArbitraryFileIdentifier", (object)key));
+                    XElement MsHead = new XElement("MessageHeader", new XElement("MedicalInstitutionCode", HospCode), new XElement("ArbitraryFileIdentifier", key));
 
                     //DB
-                    XElement MsBody = new XElement("MessageBody", (object)new XElement("QualificationConfirmSearchInfo", (object)new XElement("MedicalTreatmentMonth", (object)sScope)));
+                    XElement MsBody = new XElement("MessageBody", new XElement("QualificationConfirmSearchInfo", new XElement("MedicalTreatmentMonth", sScope)));
 
                     //XMLファイル作成
                     string FileReq = Path.Combine(this.sd.appSettings.ReqDir, sReqFile);
                     Encoding encoding = new UTF8Encoding(false);
-                    XDocument xDocument = new XDocument(new XDeclaration("1.0", encoding.WebName, ""), new object[1]
-                    {
-          (object) new XElement("XmlMsg", new object[2]
-          {
-            (object) MsHead,
-            (object) MsBody
-          })
-                    });
+                    XDocument xDocument = new XDocument(new XDeclaration("1.0", encoding.WebName, ""), new XElement("XmlMsg", MsHead, MsBody));
 
                     //バックアップ
                     FileUty.Backup(this.sd, "req", sReqFile, xDocument, encoding, "委託先資格情報の一括取得要求ファイル作成");
 
                     using (XmlTextWriter xmlTextWriter = new XmlTextWriter(FileReq, encoding))
                     {
-                        xDocument.Save((XmlWriter)xmlTextWriter);
+                        xDocument.Save(xmlTextWriter);
                         if (this.sd.appSettings.ChkTrace)
-                            TraceLog.Write("委託先資格情報の一括取得要求ファイル作成 " + FileReq, (Exception)null, "", MethodBase.GetCurrentMethod().Name);
+                            TraceLog.Write("委託先資格情報の一括取得要求ファイル作成 " + FileReq, null, "", MethodBase.GetCurrentMethod().Name);
                     }
                     sUkeNo = this.WatchFujoReqCheck(session);
                 }
@@ -102,7 +93,7 @@ namespace BulkConfirm
         {
             string sUkeNo = "";
 
-            string ResFile = this.ResFileSearch(string.Format("OQSmutic01res_{0}.*", (object)sFileKey), "委託先資格情報の一括取得要求", 0);
+            string ResFile = this.ResFileSearch(string.Format("OQSmutic01res_{0}.*", sFileKey), "委託先資格情報の一括取得要求", 0);
             if (!StrUty.NotEmpty(ResFile))
                 return sUkeNo;
 
@@ -111,7 +102,7 @@ namespace BulkConfirm
                 using (new WriteTrace("委託先資格情報の一括取得要求結果読込", MethodBase.GetCurrentMethod().Name))
                 {
                     using (TempFile tempFile = new TempFile(ResFile))
-                        sUkeNo = StrUty.GetValue(XDocument.Load(tempFile.path).Descendants((XName)"ReceptionNumber"));
+                        sUkeNo = StrUty.GetValue(XDocument.Load(tempFile.path).Descendants("ReceptionNumber"));
                 }
                 //バックアップ
                 FileUty.Backup(this.sd, "res", ResFile, "委託先資格情報の一括取得結果読込");
@@ -138,38 +129,29 @@ namespace BulkConfirm
                 using (new WriteTrace("委託先資格情報の一括取得ダウンロード要求", MethodBase.GetCurrentMethod().Name))
                 {
                     //要求ヘッダ
-                    (string, string) keyData = this.GetKeyData();
-                    string session = keyData.Item1;
-                    string key = keyData.Item2;
+                    var (session, key) = this.GetKeyData();
                     string sReqFile = "OQSmutic02req_" + session + ".xml";
 
                     //医療機関コード
                     string HospCode = this.sd.appSettings.HospCode;
-                    XElement MsHead = new XElement("MessageHeader", (object)new XElement("MedicalInstitutionCode", (object)HospCode), (object)new XElement("ArbitraryFileIdentifier", (object)key));
+                    XElement MsHead = new XElement("MessageHeader", new XElement("MedicalInstitutionCode", HospCode), new XElement("ArbitraryFileIdentifier", key));
 
                     //対象受付番号
-                    XElement MsBody = new XElement("MessageBody", (object)new XElement("ReceptionNumber", (object)sUkeNo));
+                    XElement MsBody = new XElement("MessageBody", new XElement("ReceptionNumber", sUkeNo));
 
                     //XMLファイル作成
                     string FileReq = Path.Combine(this.sd.appSettings.ReqDir, sReqFile);
                     Encoding encoding = new UTF8Encoding(false);
-                    XDocument xDocument = new XDocument(new XDeclaration("1.0", encoding.WebName, ""), new object[1]
-                    {
-          (object) new XElement("XmlMsg", new object[2]
-          {
-            (object) MsHead,
-            (object) MsBody
-          })
-                    });
+                    XDocument xDocument = new XDocument(new XDeclaration("1.0", encoding.WebName, ""), new XElement("XmlMsg", MsHead, MsBody));
 
                     //バックアップ
                     FileUty.Backup(this.sd, "req", sReqFile, xDocument, encoding, "委託先資格情報の一括取得ダウンロード要求ファイル作成");
 
                     using (XmlTextWriter xmlTextWriter = new XmlTextWriter(FileReq, encoding))
                     {
-                        xDocument.Save((XmlWriter)xmlTextWriter);
+                        xDocument.Save(xmlTextWriter);
                         if (this.sd.appSettings.ChkTrace)
-                            TraceLog.Write("委託先資格情報の一括取得ダウンロード要求ファイル作成 " + FileReq, (Exception)null, "", MethodBase.GetCurrentMethod().Name);
+                            TraceLog.Write("委託先資格情報の一括取得ダウンロード要求ファイル作成 " + FileReq, null, "", MethodBase.GetCurrentMethod().Name);
                     }
                     br = WatchFujoResultCheck(session);
                 }
@@ -190,7 +172,7 @@ namespace BulkConfirm
         {
             BulkReq br = null;
 
-            string ResFile = this.ResFileSearch(string.Format("OQSmutic02res_{0}.*", (object)sFileKey), "委託先資格情報の一括取得結果", 0);
+            string ResFile = this.ResFileSearch(string.Format("OQSmutic02res_{0}.*", sFileKey), "委託先資格情報の一括取得結果", 0);
             if (!StrUty.NotEmpty(ResFile))
                 return br;
 
@@ -218,10 +200,10 @@ namespace BulkConfirm
                             string ErrMes = "";
 
                             //取得結果読込
-                            string resStats = StrUty.GetValue(doc.Descendants((XName)"SegmentOfResult"));
-                            string date = StrUty.GetValue(doc.Descendants((XName)"ProcessExecutionTime"));
-                            string UkeNo = StrUty.GetValue(doc.Descendants((XName)"ReceptionNumber"));
-                            string count = StrUty.GetValue(doc.Descendants((XName)"NumberOfProcessingResult"));
+                            string resStats = StrUty.GetValue(doc.Descendants("SegmentOfResult"));
+                            string date = StrUty.GetValue(doc.Descendants("ProcessExecutionTime"));
+                            string UkeNo = StrUty.GetValue(doc.Descendants("ReceptionNumber"));
+                            string count = StrUty.GetValue(doc.Descendants("NumberOfProcessingResult"));
 
                             // A SegmentOfResult other than "1" is a request-level error. A
                             // ProcessingResultStatus of "2" inside a successful segment is a
@@ -230,16 +212,16 @@ namespace BulkConfirm
                             if (resStats != "1")
                             {
                                 //エラー
-                                ErrMes = StrUty.GetValue(doc.Descendants((XName)"ErrorMessage"));
+                                ErrMes = StrUty.GetValue(doc.Descendants("ErrorMessage"));
                             }
                             else
                             {
                                 bDl = true;
 
-                                if (StrUty.GetValue(doc.Descendants((XName)"ProcessingResultStatus")) == "2")
+                                if (StrUty.GetValue(doc.Descendants("ProcessingResultStatus")) == "2")
                                 {
                                     //エラー
-                                    ErrMes = StrUty.GetValue(doc.Descendants((XName)"ProcessingResultMessage"));
+                                    ErrMes = StrUty.GetValue(doc.Descendants("ProcessingResultMessage"));
                                 }
                                 else
                                 {
@@ -251,13 +233,13 @@ namespace BulkConfirm
                             if (StrUty.NotEmpty(ErrMes))
                             {
                                 writeTrace.Dispose();
-                                ErrorLog.Write(ErrMes, (Exception)null, "", MethodBase.GetCurrentMethod().Name);
+                                ErrorLog.Write(ErrMes, null, "", MethodBase.GetCurrentMethod().Name);
                             }
                             else
                             {
                                 // With no error, the error field carries the success text and the
                                 // count, for example "取得済み(12件)".
-                                ErrMes = string.Format("取得済み({0}件)", (object)count);
+                                ErrMes = string.Format("取得済み({0}件)", count);
                             }
 
                             //取得結果
@@ -293,43 +275,34 @@ namespace BulkConfirm
                 using (new WriteTrace("訪問診療 同意済資格情報一括取得要求", MethodBase.GetCurrentMethod().Name))
                 {
                     //要求ヘッダ
-                    (string, string) keyData = this.GetKeyData();
-                    string session = keyData.Item1;
-                    string key = keyData.Item2;
+                    var (session, key) = this.GetKeyData();
                     string sReqFile = "OQSmuhvq01req_" + session + ".xml";
 
                     //医療機関コード
                     string HospCode = this.sd.appSettings.HospCode;
-                    XElement MsHead = new XElement("MessageHeader", (object)new XElement("MedicalInstitutionCode", (object)HospCode), (object)new XElement("ArbitraryFileIdentifier", (object)key));
+                    XElement MsHead = new XElement("MessageHeader", new XElement("MedicalInstitutionCode", HospCode), new XElement("ArbitraryFileIdentifier", key));
 
                     //DB
                     string HomonCode = "2";
-                    XElement MsBody = new XElement("MessageBody", (object)new XElement("QualificationConfirmSearchInfo",
-                        (object)new XElement("ConsentDateFrom", (object)sFrom),
-                        (object)new XElement("ConsentDateTo", (object)sTo),
-                        (object)new XElement("MedicalTreatmentFlag", (object)HomonCode)
+                    XElement MsBody = new XElement("MessageBody", new XElement("QualificationConfirmSearchInfo",
+                        new XElement("ConsentDateFrom", sFrom),
+                        new XElement("ConsentDateTo", sTo),
+                        new XElement("MedicalTreatmentFlag", HomonCode)
                         ));
 
                     //XMLファイル作成
                     string FileReq = Path.Combine(this.sd.appSettings.ReqDir, sReqFile);
                     Encoding encoding = new UTF8Encoding(false);
-                    XDocument xDocument = new XDocument(new XDeclaration("1.0", encoding.WebName, ""), new object[1]
-                    {
-          (object) new XElement("XmlMsg", new object[2]
-          {
-            (object) MsHead,
-            (object) MsBody
-          })
-                    });
+                    XDocument xDocument = new XDocument(new XDeclaration("1.0", encoding.WebName, ""), new XElement("XmlMsg", MsHead, MsBody));
 
                     //バックアップ
                     FileUty.Backup(this.sd, "req", sReqFile, xDocument, encoding, "訪問診療 同意済資格情報一括取得要求ファイル作成");
 
                     using (XmlTextWriter xmlTextWriter = new XmlTextWriter(FileReq, encoding))
                     {
-                        xDocument.Save((XmlWriter)xmlTextWriter);
+                        xDocument.Save(xmlTextWriter);
                         if (this.sd.appSettings.ChkTrace)
-                            TraceLog.Write("訪問診療 同意済資格情報一括取得要求ファイル作成 " + FileReq, (Exception)null, "", MethodBase.GetCurrentMethod().Name);
+                            TraceLog.Write("訪問診療 同意済資格情報一括取得要求ファイル作成 " + FileReq, null, "", MethodBase.GetCurrentMethod().Name);
                     }
                     
                     sUkeNo = this.WatchHomonReqCheck(session);
@@ -351,7 +324,7 @@ namespace BulkConfirm
         {
             string sUkeNo = "";
 
-            string ResFile = this.ResFileSearch(string.Format("OQSmuhvq01res_{0}.*", (object)sFileKey), "訪問診療 同意済資格情報一括取得要求", 0);
+            string ResFile = this.ResFileSearch(string.Format("OQSmuhvq01res_{0}.*", sFileKey), "訪問診療 同意済資格情報一括取得要求", 0);
             if (!StrUty.NotEmpty(ResFile))
                 return sUkeNo;
 
@@ -360,7 +333,7 @@ namespace BulkConfirm
                 using (new WriteTrace("訪問診療 同意済資格情報一括取得要求結果読込", MethodBase.GetCurrentMethod().Name))
                 {
                     using (TempFile tempFile = new TempFile(ResFile))
-                        sUkeNo = StrUty.GetValue(XDocument.Load(tempFile.path).Descendants((XName)"ReceptionNumber"));
+                        sUkeNo = StrUty.GetValue(XDocument.Load(tempFile.path).Descendants("ReceptionNumber"));
                 }
                 //バックアップ
                 FileUty.Backup(this.sd, "res", ResFile, "訪問診療 同意済資格情報一括取得要求ファイル作成");
@@ -388,29 +361,20 @@ namespace BulkConfirm
                 using (new WriteTrace("訪問診療 同意済資格情報一括取得ダウンロード要求", MethodBase.GetCurrentMethod().Name))
                 {
                     //要求ヘッダ
-                    (string, string) keyData = this.GetKeyData();
-                    string session = keyData.Item1;
-                    string key = keyData.Item2;
+                    var (session, key) = this.GetKeyData();
                     string sReqFile = "OQSmuhvq02req_" + session + ".xml";
 
                     //医療機関コード
                     string HospCode = this.sd.appSettings.HospCode;
-                    XElement MsHead = new XElement("MessageHeader", (object)new XElement("MedicalInstitutionCode", (object)HospCode), (object)new XElement("ArbitraryFileIdentifier", (object)key));
+                    XElement MsHead = new XElement("MessageHeader", new XElement("MedicalInstitutionCode", HospCode), new XElement("ArbitraryFileIdentifier", key));
 
                     //対象受付番号
-                    XElement MsBody = new XElement("MessageBody", (object)new XElement("ReceptionNumber", (object)sUkeNo));
+                    XElement MsBody = new XElement("MessageBody", new XElement("ReceptionNumber", sUkeNo));
 
                     //XMLファイル作成
                     string FileReq = Path.Combine(this.sd.appSettings.ReqDir, sReqFile);
                     Encoding encoding = new UTF8Encoding(false);
-                    XDocument xDocument = new XDocument(new XDeclaration("1.0", encoding.WebName, ""), new object[1]
-                    {
-          (object) new XElement("XmlMsg", new object[2]
-          {
-            (object) MsHead,
-            (object) MsBody
-          })
-                    });
+                    XDocument xDocument = new XDocument(new XDeclaration("1.0", encoding.WebName, ""), new XElement("XmlMsg", MsHead, MsBody));
 
 
                     //バックアップ
@@ -418,9 +382,9 @@ namespace BulkConfirm
 
                     using (XmlTextWriter xmlTextWriter = new XmlTextWriter(FileReq, encoding))
                     {
-                        xDocument.Save((XmlWriter)xmlTextWriter);
+                        xDocument.Save(xmlTextWriter);
                         if (this.sd.appSettings.ChkTrace)
-                            TraceLog.Write("訪問診療 同意済資格情報一括取得ダウンロード要求ファイル作成 " + FileReq, (Exception)null, "", MethodBase.GetCurrentMethod().Name);
+                            TraceLog.Write("訪問診療 同意済資格情報一括取得ダウンロード要求ファイル作成 " + FileReq, null, "", MethodBase.GetCurrentMethod().Name);
                     }
                     br = this.WatchHomonResultCheck(session);
                 }
@@ -441,7 +405,7 @@ namespace BulkConfirm
         {
             BulkReq br = null;
 
-            string ResFile = this.ResFileSearch(string.Format("OQSmuhvq02res_{0}.*", (object)sFileKey), "訪問診療 同意済資格情報一括取得結果", 0);
+            string ResFile = this.ResFileSearch(string.Format("OQSmuhvq02res_{0}.*", sFileKey), "訪問診療 同意済資格情報一括取得結果", 0);
             if (!StrUty.NotEmpty(ResFile))
                 return br;
 
@@ -467,24 +431,24 @@ namespace BulkConfirm
                             string ErrMes = "";
 
                             //取得結果読込
-                            string resStats = StrUty.GetValue(doc.Descendants((XName)"SegmentOfResult"));
-                            string date = StrUty.GetValue(doc.Descendants((XName)"ProcessExecutionTime"));
-                            string UkeNo = StrUty.GetValue(doc.Descendants((XName)"ReceptionNumber"));
-                            string count = StrUty.GetValue(doc.Descendants((XName)"NumberOfNormalProcessing"));
+                            string resStats = StrUty.GetValue(doc.Descendants("SegmentOfResult"));
+                            string date = StrUty.GetValue(doc.Descendants("ProcessExecutionTime"));
+                            string UkeNo = StrUty.GetValue(doc.Descendants("ReceptionNumber"));
+                            string count = StrUty.GetValue(doc.Descendants("NumberOfNormalProcessing"));
 
                             if (resStats != "1")
                             {
                                 //エラー
-                                ErrMes = StrUty.GetValue(doc.Descendants((XName)"ErrorMessage"));
+                                ErrMes = StrUty.GetValue(doc.Descendants("ErrorMessage"));
                             }
                             else
                             {
                                 bDl = true;
 
-                                if (StrUty.GetValue(doc.Descendants((XName)"ProcessingResultStatus")) == "2")
+                                if (StrUty.GetValue(doc.Descendants("ProcessingResultStatus")) == "2")
                                 {
                                     //エラー
-                                    ErrMes = StrUty.GetValue(doc.Descendants((XName)"ProcessingResultMessage"));
+                                    ErrMes = StrUty.GetValue(doc.Descendants("ProcessingResultMessage"));
                                 }
                                 else
                                 {
@@ -496,11 +460,11 @@ namespace BulkConfirm
                             if (StrUty.NotEmpty(ErrMes))
                             {
                                 writeTrace.Dispose();
-                                ErrorLog.Write(ErrMes, (Exception)null, "", MethodBase.GetCurrentMethod().Name);
+                                ErrorLog.Write(ErrMes, null, "", MethodBase.GetCurrentMethod().Name);
                             }
                             else
                             {
-                                ErrMes = string.Format("取得済み({0}件)", (object)count);
+                                ErrMes = string.Format("取得済み({0}件)", count);
                             }
 
                             //取得結果
@@ -535,45 +499,36 @@ namespace BulkConfirm
                 using (new WriteTrace("オンライン診療 同意済資格情報一括取得要求", MethodBase.GetCurrentMethod().Name))
                 {
                     //要求ヘッダ
-                    (string, string) keyData = this.GetKeyData();
-                    string session = keyData.Item1;
-                    string key = keyData.Item2;
+                    var (session, key) = this.GetKeyData();
                     string sReqFile = "OQSmuonq01req_" + session + ".xml";
 
                     //医療機関コード
                     string HospCode = this.sd.appSettings.HospCode;
-                    XElement MsHead = new XElement("MessageHeader", (object)new XElement("MedicalInstitutionCode", (object)HospCode), (object)new XElement("ArbitraryFileIdentifier", (object)key));
+                    XElement MsHead = new XElement("MessageHeader", new XElement("MedicalInstitutionCode", HospCode), new XElement("ArbitraryFileIdentifier", key));
 
                     //DB
                     string OnsinCode = "3";
-                    XElement MsBody = new XElement("MessageBody", (object)new XElement("QualificationConfirmSearchInfo",
-                        (object)new XElement("ConsentDateFrom", (object)sDFrom),
-                        (object)new XElement("ConsentDateTo", (object)sDTo),
-                        (object)new XElement("ExaminationDateFrom", (object)sSFrom),
-                        (object)new XElement("ExaminationDateTo", (object)sSTo),
-                        (object)new XElement("MedicalTreatmentFlag", (object)OnsinCode)
+                    XElement MsBody = new XElement("MessageBody", new XElement("QualificationConfirmSearchInfo",
+                        new XElement("ConsentDateFrom", sDFrom),
+                        new XElement("ConsentDateTo", sDTo),
+                        new XElement("ExaminationDateFrom", sSFrom),
+                        new XElement("ExaminationDateTo", sSTo),
+                        new XElement("MedicalTreatmentFlag", OnsinCode)
                         ));
 
                     //XMLファイル作成
                     string FileReq = Path.Combine(this.sd.appSettings.ReqDir, sReqFile);
                     Encoding encoding = new UTF8Encoding(false);
-                    XDocument xDocument = new XDocument(new XDeclaration("1.0", encoding.WebName, ""), new object[1]
-                    {
-          (object) new XElement("XmlMsg", new object[2]
-          {
-            (object) MsHead,
-            (object) MsBody
-          })
-                    });
+                    XDocument xDocument = new XDocument(new XDeclaration("1.0", encoding.WebName, ""), new XElement("XmlMsg", MsHead, MsBody));
 
                     //バックアップ
                     FileUty.Backup(this.sd, "req", sReqFile, xDocument, encoding, "オンライン診療 同意済資格情報一括取得要求ファイル作成");
 
                     using (XmlTextWriter xmlTextWriter = new XmlTextWriter(FileReq, encoding))
                     {
-                        xDocument.Save((XmlWriter)xmlTextWriter);
+                        xDocument.Save(xmlTextWriter);
                         if (this.sd.appSettings.ChkTrace)
-                            TraceLog.Write("オンライン診療 同意済資格情報一括取得要求ファイル作成 " + FileReq, (Exception)null, "", MethodBase.GetCurrentMethod().Name);
+                            TraceLog.Write("オンライン診療 同意済資格情報一括取得要求ファイル作成 " + FileReq, null, "", MethodBase.GetCurrentMethod().Name);
                     }
 
                     sUkeNo = this.WatchOnsinReqCheck(session);
@@ -595,7 +550,7 @@ namespace BulkConfirm
         {
             string sUkeNo = "";
 
-            string ResFile = this.ResFileSearch(string.Format("OQSmuonq01res_{0}.*", (object)sFileKey), "オンライン診療 同意済資格情報一括取得要求", 0);
+            string ResFile = this.ResFileSearch(string.Format("OQSmuonq01res_{0}.*", sFileKey), "オンライン診療 同意済資格情報一括取得要求", 0);
             if (!StrUty.NotEmpty(ResFile))
                 return sUkeNo;
 
@@ -604,7 +559,7 @@ namespace BulkConfirm
                 using (new WriteTrace("オンライン診療 同意済資格情報一括取得要求結果読込", MethodBase.GetCurrentMethod().Name))
                 {
                     using (TempFile tempFile = new TempFile(ResFile))
-                        sUkeNo = StrUty.GetValue(XDocument.Load(tempFile.path).Descendants((XName)"ReceptionNumber"));
+                        sUkeNo = StrUty.GetValue(XDocument.Load(tempFile.path).Descendants("ReceptionNumber"));
                 }
                 //バックアップ
                 FileUty.Backup(this.sd, "res", ResFile, "オンライン診療 同意済資格情報一括取得要求ファイル作成");
@@ -632,29 +587,20 @@ namespace BulkConfirm
                 using (new WriteTrace("オンライン診療 同意済資格情報一括取得ダウンロード要求", MethodBase.GetCurrentMethod().Name))
                 {
                     //要求ヘッダ
-                    (string, string) keyData = this.GetKeyData();
-                    string session = keyData.Item1;
-                    string key = keyData.Item2;
+                    var (session, key) = this.GetKeyData();
                     string sReqFile = "OQSmuhvq02req_" + session + ".xml";
 
                     //医療機関コード
                     string HospCode = this.sd.appSettings.HospCode;
-                    XElement MsHead = new XElement("MessageHeader", (object)new XElement("MedicalInstitutionCode", (object)HospCode), (object)new XElement("ArbitraryFileIdentifier", (object)key));
+                    XElement MsHead = new XElement("MessageHeader", new XElement("MedicalInstitutionCode", HospCode), new XElement("ArbitraryFileIdentifier", key));
 
                     //対象受付番号
-                    XElement MsBody = new XElement("MessageBody", (object)new XElement("ReceptionNumber", (object)sUkeNo));
+                    XElement MsBody = new XElement("MessageBody", new XElement("ReceptionNumber", sUkeNo));
 
                     //XMLファイル作成
                     string FileReq = Path.Combine(this.sd.appSettings.ReqDir, sReqFile);
                     Encoding encoding = new UTF8Encoding(false);
-                    XDocument xDocument = new XDocument(new XDeclaration("1.0", encoding.WebName, ""), new object[1]
-                    {
-          (object) new XElement("XmlMsg", new object[2]
-          {
-            (object) MsHead,
-            (object) MsBody
-          })
-                    });
+                    XDocument xDocument = new XDocument(new XDeclaration("1.0", encoding.WebName, ""), new XElement("XmlMsg", MsHead, MsBody));
 
 
                     //バックアップ
@@ -662,9 +608,9 @@ namespace BulkConfirm
 
                     using (XmlTextWriter xmlTextWriter = new XmlTextWriter(FileReq, encoding))
                     {
-                        xDocument.Save((XmlWriter)xmlTextWriter);
+                        xDocument.Save(xmlTextWriter);
                         if (this.sd.appSettings.ChkTrace)
-                            TraceLog.Write("オンライン診療 同意済資格情報一括取得ダウンロード要求ファイル作成 " + FileReq, (Exception)null, "", MethodBase.GetCurrentMethod().Name);
+                            TraceLog.Write("オンライン診療 同意済資格情報一括取得ダウンロード要求ファイル作成 " + FileReq, null, "", MethodBase.GetCurrentMethod().Name);
                     }
                     br = this.WatchOnsinResultCheck(session);
                 }
@@ -685,7 +631,7 @@ namespace BulkConfirm
         {
             BulkReq br = null;
 
-            string ResFile = this.ResFileSearch(string.Format("OQSmuhvq02res_{0}.*", (object)sFileKey), "オンライン診療 同意済資格情報一括取得結果", 0);
+            string ResFile = this.ResFileSearch(string.Format("OQSmuhvq02res_{0}.*", sFileKey), "オンライン診療 同意済資格情報一括取得結果", 0);
             if (!StrUty.NotEmpty(ResFile))
                 return br;
 
@@ -711,24 +657,24 @@ namespace BulkConfirm
                             string ErrMes = "";
 
                             //取得結果読込
-                            string resStats = StrUty.GetValue(doc.Descendants((XName)"SegmentOfResult"));
-                            string date = StrUty.GetValue(doc.Descendants((XName)"ProcessExecutionTime"));
-                            string UkeNo = StrUty.GetValue(doc.Descendants((XName)"ReceptionNumber"));
-                            string count = StrUty.GetValue(doc.Descendants((XName)"NumberOfNormalProcessing"));
+                            string resStats = StrUty.GetValue(doc.Descendants("SegmentOfResult"));
+                            string date = StrUty.GetValue(doc.Descendants("ProcessExecutionTime"));
+                            string UkeNo = StrUty.GetValue(doc.Descendants("ReceptionNumber"));
+                            string count = StrUty.GetValue(doc.Descendants("NumberOfNormalProcessing"));
 
                             if (resStats != "1")
                             {
                                 //エラー
-                                ErrMes = StrUty.GetValue(doc.Descendants((XName)"ErrorMessage"));
+                                ErrMes = StrUty.GetValue(doc.Descendants("ErrorMessage"));
                             }
                             else
                             {
                                 bDl = true;
 
-                                if (StrUty.GetValue(doc.Descendants((XName)"ProcessingResultStatus")) == "2")
+                                if (StrUty.GetValue(doc.Descendants("ProcessingResultStatus")) == "2")
                                 {
                                     //エラー
-                                    ErrMes = StrUty.GetValue(doc.Descendants((XName)"ProcessingResultMessage"));
+                                    ErrMes = StrUty.GetValue(doc.Descendants("ProcessingResultMessage"));
                                 }
                                 else
                                 {
@@ -740,11 +686,11 @@ namespace BulkConfirm
                             if (StrUty.NotEmpty(ErrMes))
                             {
                                 writeTrace.Dispose();
-                                ErrorLog.Write(ErrMes, (Exception)null, "", MethodBase.GetCurrentMethod().Name);
+                                ErrorLog.Write(ErrMes, null, "", MethodBase.GetCurrentMethod().Name);
                             }
                             else
                             {
-                                ErrMes = string.Format("取得済み({0}件)", (object)count);
+                                ErrMes = string.Format("取得済み({0}件)", count);
                             }
 
                             //取得結果
@@ -773,7 +719,7 @@ namespace BulkConfirm
         /// </summary>
         public string CreateYukoCheckRequest(List<PTList> ppt)
         {
-            bool bAnd;
+            bool bAdded;
             string sUkeNo = "";
             string sWarn = "";
             Program.sErrMes = "";
@@ -784,16 +730,14 @@ namespace BulkConfirm
                 using (new WriteTrace(betten: "患者資格有効性一括取得要求", method: MethodBase.GetCurrentMethod().Name))
                 {
                     //要求ヘッダ
-                    (string, string) keyData = this.GetKeyData();
-                    string session = keyData.Item1;
-                    string key = keyData.Item2;
+                    var (session, key) = this.GetKeyData();
                     string sReqFile = "OQSmuquc01req_" + session + ".xml";
                     //医療機関コード
                     string HospCode = this.sd.appSettings.HospCode;
                     string date = DateTime.Now.ToString("yyyyMMdd");
 
                     //MessageHeader
-                    XElement MsHead = new XElement("MessageHeader", (object)new XElement("QualificationConfirmationDate", (object)date), (object)new XElement("MedicalInstitutionCode", (object)HospCode), (object)new XElement("ArbitraryFileIdentifier", (object)key));
+                    XElement MsHead = new XElement("MessageHeader", new XElement("QualificationConfirmationDate", date), new XElement("MedicalInstitutionCode", HospCode), new XElement("ArbitraryFileIdentifier", key));
                     //MessageBody
                     XElement MsBody = new XElement("MessageBody");
 
@@ -806,7 +750,7 @@ namespace BulkConfirm
 
                             ski = orca.GetPatient(pt.ID, true);
 
-                            bAnd = false;
+                            bAdded = false;
 
                             //保険問い合わせ
                             if (ski.Count > 0)
@@ -835,7 +779,7 @@ namespace BulkConfirm
                                                 new XElement("ArbitraryIdentifier", sk.PtID)
                                                 );
                                         MsBody.Add(xItem);
-                                        bAnd = true;
+                                        bAdded = true;
                                     }
 
                                     //公費情報
@@ -852,7 +796,7 @@ namespace BulkConfirm
                                                 new XElement("ArbitraryIdentifier", sk.PtID)
                                                 );
                                             MsBody.Add(xKoItem);
-                                            bAnd = true;
+                                            bAdded = true;
                                             //該当生保を使っていたら最新の一件を持つ
                                             break;
                                         }
@@ -862,9 +806,9 @@ namespace BulkConfirm
                                 }
                             }
 
-                            if (!bAnd)
+                            if (!bAdded)
                             {
-                                sWarn += string.Format("\r\n[番号:{0} 名前:{1}]", (object)pt.PtID, (object)pt.Name);
+                                sWarn += string.Format("\r\n[番号:{0} 名前:{1}]", pt.PtID, pt.Name);
                             }
                         }
                     }
@@ -879,26 +823,19 @@ namespace BulkConfirm
                     }
 
                     //Messageタグ
-                    Encoding enc = (Encoding)new UTF8Encoding(false);
-                    XDocument dc = new XDocument(new XDeclaration("1.0", enc.WebName, ""), new object[1]
-                    {
-                (object) new XElement("XmlMsg", new object[2]
-                {
-                  (object) MsHead,
-                  (object) MsBody
-                })
-                    });
+                    Encoding enc = new UTF8Encoding(false);
+                    XDocument dc = new XDocument(new XDeclaration("1.0", enc.WebName, ""), new XElement("XmlMsg", MsHead, MsBody));
 
                     //最後に要求ファイルのバックアップを残す
                     FileUty.Backup(this.sd, "req", sReqFile, dc, enc, "患者資格有効性一括取得要求ファイル作成");
 
                     //要求ファイル作成
-                    string value1 = Path.Combine(this.sd.appSettings.ReqDir, sReqFile);
-                    using (XmlTextWriter xmlTextWriter = new XmlTextWriter(value1, enc))
+                    string FileReq = Path.Combine(this.sd.appSettings.ReqDir, sReqFile);
+                    using (XmlTextWriter xmlTextWriter = new XmlTextWriter(FileReq, enc))
                     {
-                        dc.Save((XmlWriter)xmlTextWriter);
+                        dc.Save(xmlTextWriter);
                         if (this.sd.appSettings.ChkTrace)
-                            TraceLog.Write(betten: "患者資格有効性一括取得要求ファイル作成 " + value1, ex: null, id: "", method: MethodBase.GetCurrentMethod().Name);
+                            TraceLog.Write(betten: "患者資格有効性一括取得要求ファイル作成 " + FileReq, ex: null, id: "", method: MethodBase.GetCurrentMethod().Name);
                     }
 
                     //結果レスポンス取得
@@ -926,7 +863,7 @@ namespace BulkConfirm
 
         public string CreateYukoCheckQkanRequest(List<PTList> ppt)
         {
-            bool bAnd;
+            bool bAdded;
             string sUkeNo = "";
             string sWarn = "";
             Program.sErrMes = "";
@@ -937,9 +874,7 @@ namespace BulkConfirm
                 using (new WriteTrace(betten: "WebQKAN資格有効性一括取得要求", method: MethodBase.GetCurrentMethod().Name))
                 {
                     //要求ヘッダ
-                    (string, string) keyData = this.GetKeyData();
-                    string session = keyData.Item1;
-                    string key = keyData.Item2;
+                    var (session, key) = this.GetKeyData();
                     string sReqFile = "OQSmuquc01req_" + session + ".xml";
                     //医療機関コード
                     string HospCode = this.sd.appSettings.HospCode;
@@ -947,9 +882,9 @@ namespace BulkConfirm
 
                     //MessageHeader
                     XElement MsHead = new XElement("MessageHeader",
-                        new XElement("QualificationConfirmationDate", (object)date),
-                        new XElement("MedicalInstitutionCode", (object)HospCode),
-                        new XElement("ArbitraryFileIdentifier", (object)key)
+                        new XElement("QualificationConfirmationDate", date),
+                        new XElement("MedicalInstitutionCode", HospCode),
+                        new XElement("ArbitraryFileIdentifier", key)
                         );
                     //MessageBody
                     XElement MsBody = new XElement("MessageBody");
@@ -962,7 +897,7 @@ namespace BulkConfirm
 
                             qu = qkan.GetPatientData(pt.ID);
 
-                            bAnd = false;
+                            bAdded = false;
 
                             //保険問い合わせ
                             if (StrUty.NotEmpty(qu.Patient_Id))
@@ -984,7 +919,7 @@ namespace BulkConfirm
                                                 new XElement("ArbitraryIdentifier", qu.Patient_Id)
                                                 );
                                         MsBody.Add(xItem);
-                                        bAnd = true;
+                                        bAdded = true;
                                     }
                                 }
 
@@ -1002,7 +937,7 @@ namespace BulkConfirm
                                                 new XElement("ArbitraryIdentifier", qu.Patient_Id)
                                                 );
                                         MsBody.Add(xKoItem);
-                                        bAnd = true;
+                                        bAdded = true;
 
                                         //該当生保を使っていたら最新の一件を持つ
                                         break;
@@ -1010,9 +945,9 @@ namespace BulkConfirm
                                 }
 
                             }
-                            if (!bAnd)
+                            if (!bAdded)
                             {
-                                sWarn += string.Format("\r\n[番号:{0} 名前:{1}]", (object)pt.PtID, (object)pt.Name);
+                                sWarn += string.Format("\r\n[番号:{0} 名前:{1}]", pt.PtID, pt.Name);
                             }
                         }
                     }
@@ -1024,26 +959,19 @@ namespace BulkConfirm
                     }
 
                     //Messageタグ
-                    Encoding enc = (Encoding)new UTF8Encoding(false);
-                    XDocument dc = new XDocument(new XDeclaration("1.0", enc.WebName, ""), new object[1]
-                    {
-                (object) new XElement("XmlMsg", new object[2]
-                {
-                  (object) MsHead,
-                  (object) MsBody
-                })
-                    });
+                    Encoding enc = new UTF8Encoding(false);
+                    XDocument dc = new XDocument(new XDeclaration("1.0", enc.WebName, ""), new XElement("XmlMsg", MsHead, MsBody));
 
                     //最後に要求ファイルのバックアップを残す
                     FileUty.Backup(this.sd, "req", sReqFile, dc, enc, "WebQKAN資格有効性一括取得要求ファイル作成");
 
                     //要求ファイル作成
-                    string value1 = Path.Combine(this.sd.appSettings.ReqDir, sReqFile);
-                    using (XmlTextWriter xmlTextWriter = new XmlTextWriter(value1, enc))
+                    string FileReq = Path.Combine(this.sd.appSettings.ReqDir, sReqFile);
+                    using (XmlTextWriter xmlTextWriter = new XmlTextWriter(FileReq, enc))
                     {
-                        dc.Save((XmlWriter)xmlTextWriter);
+                        dc.Save(xmlTextWriter);
                         if (this.sd.appSettings.ChkTrace)
-                            TraceLog.Write(betten: "WebQKAN資格有効性一括取得要求ファイル作成 " + value1, ex: null, id: "", method: MethodBase.GetCurrentMethod().Name);
+                            TraceLog.Write(betten: "WebQKAN資格有効性一括取得要求ファイル作成 " + FileReq, ex: null, id: "", method: MethodBase.GetCurrentMethod().Name);
                     }
 
                     //結果レスポンス取得
@@ -1074,7 +1002,7 @@ namespace BulkConfirm
         {
             string sUkeNo = "";
 
-            string ResFile = this.ResFileSearch(string.Format("OQSmuquc01res_{0}.*", (object)sFileKey), "患者資格有効性一括取得要求", 0);
+            string ResFile = this.ResFileSearch(string.Format("OQSmuquc01res_{0}.*", sFileKey), "患者資格有効性一括取得要求", 0);
             if (!StrUty.NotEmpty(ResFile))
                 return sUkeNo;
 
@@ -1083,7 +1011,7 @@ namespace BulkConfirm
                 using (new WriteTrace("患者資格有効性一括取得要求結果読込", MethodBase.GetCurrentMethod().Name))
                 {
                     using (TempFile tempFile = new TempFile(ResFile))
-                        sUkeNo = StrUty.GetValue(XDocument.Load(tempFile.path).Descendants((XName)"ReceptionNumber"));
+                        sUkeNo = StrUty.GetValue(XDocument.Load(tempFile.path).Descendants("ReceptionNumber"));
                 }
                 //バックアップ
                 FileUty.Backup(this.sd, "res", ResFile, "患者資格有効性一括取得要求結果読込");
@@ -1111,38 +1039,29 @@ namespace BulkConfirm
                 using (new WriteTrace("患者資格有効性一括取得ダウンロード要求", MethodBase.GetCurrentMethod().Name))
                 {
                     //要求ヘッダ
-                    (string, string) keyData = this.GetKeyData();
-                    string session = keyData.Item1;
-                    string key = keyData.Item2;
+                    var (session, key) = this.GetKeyData();
                     string sReqFile = "OQSmuquc02req_" + session + ".xml";
 
                     //医療機関コード
                     string HospCode = this.sd.appSettings.HospCode;
-                    XElement MsHead = new XElement("MessageHeader", (object)new XElement("MedicalInstitutionCode", (object)HospCode), (object)new XElement("ArbitraryFileIdentifier", (object)key));
+                    XElement MsHead = new XElement("MessageHeader", new XElement("MedicalInstitutionCode", HospCode), new XElement("ArbitraryFileIdentifier", key));
 
                     //対象受付番号
-                    XElement MsBody = new XElement("MessageBody", (object)new XElement("ReceptionNumber", (object)sUkeNo));
+                    XElement MsBody = new XElement("MessageBody", new XElement("ReceptionNumber", sUkeNo));
 
                     //XMLファイル作成
                     string FileReq = Path.Combine(this.sd.appSettings.ReqDir, sReqFile);
                     Encoding encoding = new UTF8Encoding(false);
-                    XDocument xDocument = new XDocument(new XDeclaration("1.0", encoding.WebName, ""), new object[1]
-                    {
-          (object) new XElement("XmlMsg", new object[2]
-          {
-            (object) MsHead,
-            (object) MsBody
-          })
-                    });
+                    XDocument xDocument = new XDocument(new XDeclaration("1.0", encoding.WebName, ""), new XElement("XmlMsg", MsHead, MsBody));
 
                     //バックアップ
                     FileUty.Backup(this.sd, "req", sReqFile, xDocument, encoding, "患者資格有効性一括取得ダウンロード要求ファイル作成");
 
                     using (XmlTextWriter xmlTextWriter = new XmlTextWriter(FileReq, encoding))
                     {
-                        xDocument.Save((XmlWriter)xmlTextWriter);
+                        xDocument.Save(xmlTextWriter);
                         if (this.sd.appSettings.ChkTrace)
-                            TraceLog.Write("患者資格有効性一括取得ダウンロード要求ファイル作成 " + FileReq, (Exception)null, "", MethodBase.GetCurrentMethod().Name);
+                            TraceLog.Write("患者資格有効性一括取得ダウンロード要求ファイル作成 " + FileReq, null, "", MethodBase.GetCurrentMethod().Name);
                     }
                     br = this.WatchYukoCheckResult(session);
                 }
@@ -1163,7 +1082,7 @@ namespace BulkConfirm
         {
             BulkReq br = null;
 
-            string ResFile = this.ResFileSearch(string.Format("OQSmuquc02res_{0}.*", (object)sFileKey), "患者資格有効性一括取得結果", 0);
+            string ResFile = this.ResFileSearch(string.Format("OQSmuquc02res_{0}.*", sFileKey), "患者資格有効性一括取得結果", 0);
             if (!StrUty.NotEmpty(ResFile))
                 return br;
 
@@ -1194,11 +1113,11 @@ namespace BulkConfirm
                         {
                             //取得結果読込
                             XDocument doc = XDocument.Load(file);
-                            string resStats = StrUty.GetValue(doc.Descendants((XName)"SegmentOfResult"));
-                            date = StrUty.GetValue(doc.Descendants((XName)"ProcessExecutionTime"));
-                            string UkeNo = StrUty.GetValue(doc.Descendants((XName)"ReceptionNumber"));
-                            string count = StrUty.GetValue(doc.Descendants((XName)"NumberOfProcessingResult"));
-                            string error = StrUty.GetValue(doc.Descendants((XName)"NumberOfError"));
+                            string resStats = StrUty.GetValue(doc.Descendants("SegmentOfResult"));
+                            date = StrUty.GetValue(doc.Descendants("ProcessExecutionTime"));
+                            string UkeNo = StrUty.GetValue(doc.Descendants("ReceptionNumber"));
+                            string count = StrUty.GetValue(doc.Descendants("NumberOfProcessingResult"));
+                            string error = StrUty.GetValue(doc.Descendants("NumberOfError"));
                             // A missing or non-numeric count adds 0 through GetInt's default.
                             RCount += StrUty.GetInt(count, 0);
                             ECount += StrUty.GetInt(error, 0);
@@ -1206,7 +1125,7 @@ namespace BulkConfirm
                             if (resStats != "1")
                             {
                                 //エラー
-                                ErrMes = StrUty.GetValue(doc.Descendants((XName)"ErrorMessage"));
+                                ErrMes = StrUty.GetValue(doc.Descendants("ErrorMessage"));
                             }
                             else
                             {
@@ -1219,7 +1138,7 @@ namespace BulkConfirm
                         if (StrUty.NotEmpty(ErrMes))
                         {
                             writeTrace.Dispose();
-                            ErrorLog.Write(ErrMes, (Exception)null, "", MethodBase.GetCurrentMethod().Name);
+                            ErrorLog.Write(ErrMes, null, "", MethodBase.GetCurrentMethod().Name);
                         }
                         else
                         {
@@ -1245,16 +1164,16 @@ namespace BulkConfirm
                             bool bDl = false;
                             string ErrMes = "";
                             //取得結果読込
-                            string resStats = StrUty.GetValue(doc.Descendants((XName)"SegmentOfResult"));
-                            string date = StrUty.GetValue(doc.Descendants((XName)"ProcessExecutionTime"));
-                            string UkeNo = StrUty.GetValue(doc.Descendants((XName)"ReceptionNumber"));
-                            string count = StrUty.GetValue(doc.Descendants((XName)"NumberOfProcessingResult"));
-                            string error = StrUty.GetValue(doc.Descendants((XName)"NumberOfError"));
+                            string resStats = StrUty.GetValue(doc.Descendants("SegmentOfResult"));
+                            string date = StrUty.GetValue(doc.Descendants("ProcessExecutionTime"));
+                            string UkeNo = StrUty.GetValue(doc.Descendants("ReceptionNumber"));
+                            string count = StrUty.GetValue(doc.Descendants("NumberOfProcessingResult"));
+                            string error = StrUty.GetValue(doc.Descendants("NumberOfError"));
 
                             if (resStats != "1")
                             {
                                 //エラー
-                                ErrMes = StrUty.GetValue(doc.Descendants((XName)"ErrorMessage"));
+                                ErrMes = StrUty.GetValue(doc.Descendants("ErrorMessage"));
                             }
                             else
                             {
@@ -1266,7 +1185,7 @@ namespace BulkConfirm
                             if (StrUty.NotEmpty(ErrMes))
                             {
                                 writeTrace.Dispose();
-                                ErrorLog.Write(ErrMes, (Exception)null, "", MethodBase.GetCurrentMethod().Name);
+                                ErrorLog.Write(ErrMes, null, "", MethodBase.GetCurrentMethod().Name);
                             }
                             else
                             {
@@ -1295,7 +1214,7 @@ namespace BulkConfirm
         /// </summary>
         public string CreateHoumonYukoCheckRequest(List<PTList> ppt)
         {
-            bool bAnd;
+            bool bAdded;
             string sUkeNo = "";
             string sWarn = "";
             Program.sErrMes = "";
@@ -1306,16 +1225,14 @@ namespace BulkConfirm
                 using (new WriteTrace(betten: "訪問診療 資格有効性一括取得要求", method: MethodBase.GetCurrentMethod().Name))
                 {
                     //要求ヘッダ
-                    (string, string) keyData = this.GetKeyData();
-                    string session = keyData.Item1;
-                    string key = keyData.Item2;
+                    var (session, key) = this.GetKeyData();
                     string sReqFile = "OQSmuhvq03req_" + session + ".xml";
                     //医療機関コード
                     string HospCode = this.sd.appSettings.HospCode;
                     string date = DateTime.Now.ToString("yyyyMMdd");
 
                     //MessageHeader
-                    XElement MsHead = new XElement("MessageHeader", (object)new XElement("QualificationConfirmationDate", (object)date), (object)new XElement("MedicalInstitutionCode", (object)HospCode), (object)new XElement("ArbitraryFileIdentifier", (object)key));
+                    XElement MsHead = new XElement("MessageHeader", new XElement("QualificationConfirmationDate", date), new XElement("MedicalInstitutionCode", HospCode), new XElement("ArbitraryFileIdentifier", key));
                     //MessageBody
                     XElement MsBody = new XElement("MessageBody");
 
@@ -1328,7 +1245,7 @@ namespace BulkConfirm
 
                             ski = orca.GetPatient(pt.ID, true);
 
-                            bAnd = false;
+                            bAdded = false;
 
                             if (ski.Count > 0)
                             {
@@ -1358,13 +1275,13 @@ namespace BulkConfirm
                                                 new XElement("ArbitraryIdentifier", sk.PtID)
                                                 );
                                         MsBody.Add(xItem);
-                                        bAnd = true;
+                                        bAdded = true;
                                     }
 
                                     // Once an insurance item has been added, the public-aid lookup
                                     // is skipped. A patient therefore sends either an insurance
                                     // item or a public-aid item, never both.
-                                    if (bAnd)
+                                    if (bAdded)
                                     {
                                         break;
                                     }
@@ -1385,7 +1302,7 @@ namespace BulkConfirm
                                                 new XElement("ArbitraryIdentifier", sk.PtID)
                                                 );
                                             MsBody.Add(xKoItem);
-                                            bAnd = true;
+                                            bAdded = true;
                                             //該当生保を使っていたら最新の一件を持つ
                                             break;
                                         }
@@ -1395,9 +1312,9 @@ namespace BulkConfirm
                             }
 
 
-                            if (!bAnd)
+                            if (!bAdded)
                             {
-                                sWarn += string.Format("\r\n[番号:{0} 名前:{1}]", (object)pt.PtID, (object)pt.Name);
+                                sWarn += string.Format("\r\n[番号:{0} 名前:{1}]", pt.PtID, pt.Name);
                             }
                         }
                     }
@@ -1412,26 +1329,19 @@ namespace BulkConfirm
                     MsBody.Add(new XElement("MedicalTreatmentFlag", 2));
 
                     //Messageタグ
-                    Encoding enc = (Encoding)new UTF8Encoding(false);
-                    XDocument dc = new XDocument(new XDeclaration("1.0", enc.WebName, ""), new object[1]
-                    {
-                (object) new XElement("XmlMsg", new object[2]
-                {
-                  (object) MsHead,
-                  (object) MsBody
-                })
-                    });
+                    Encoding enc = new UTF8Encoding(false);
+                    XDocument dc = new XDocument(new XDeclaration("1.0", enc.WebName, ""), new XElement("XmlMsg", MsHead, MsBody));
 
                     //最後に要求ファイルのバックアップを残す
                     FileUty.Backup(this.sd, "req", sReqFile, dc, enc, "訪問 資格有効性一括取得要求ファイル作成");
 
                     //要求ファイル作成
-                    string value1 = Path.Combine(this.sd.appSettings.ReqDir, sReqFile);
-                    using (XmlTextWriter xmlTextWriter = new XmlTextWriter(value1, enc))
+                    string FileReq = Path.Combine(this.sd.appSettings.ReqDir, sReqFile);
+                    using (XmlTextWriter xmlTextWriter = new XmlTextWriter(FileReq, enc))
                     {
-                        dc.Save((XmlWriter)xmlTextWriter);
+                        dc.Save(xmlTextWriter);
                         if (this.sd.appSettings.ChkTrace)
-                            TraceLog.Write(betten: "訪問 資格有効性一括取得要求ファイル作成 " + value1, ex: null, id: "", method: MethodBase.GetCurrentMethod().Name);
+                            TraceLog.Write(betten: "訪問 資格有効性一括取得要求ファイル作成 " + FileReq, ex: null, id: "", method: MethodBase.GetCurrentMethod().Name);
                     }
 
                     //結果レスポンス取得
@@ -1460,7 +1370,7 @@ namespace BulkConfirm
         {
             string sUkeNo = "";
 
-            string ResFile = this.ResFileSearch(string.Format("OQSmuhvq03res_{0}.*", (object)sFileKey), "訪問 資格有効性一括取得要求", 0);
+            string ResFile = this.ResFileSearch(string.Format("OQSmuhvq03res_{0}.*", sFileKey), "訪問 資格有効性一括取得要求", 0);
             if (!StrUty.NotEmpty(ResFile))
                 return sUkeNo;
 
@@ -1469,7 +1379,7 @@ namespace BulkConfirm
                 using (new WriteTrace("訪問 資格有効性一括取得要求結果読込", MethodBase.GetCurrentMethod().Name))
                 {
                     using (TempFile tempFile = new TempFile(ResFile))
-                        sUkeNo = StrUty.GetValue(XDocument.Load(tempFile.path).Descendants((XName)"ReceptionNumber"));
+                        sUkeNo = StrUty.GetValue(XDocument.Load(tempFile.path).Descendants("ReceptionNumber"));
                 }
                 //バックアップ
                 FileUty.Backup(this.sd, "res", ResFile, "訪問 資格有効性一括取得要求結果読込");
@@ -1497,37 +1407,29 @@ namespace BulkConfirm
                 using (new WriteTrace("訪問 資格有効性一括取得ダウンロード要求", MethodBase.GetCurrentMethod().Name))
                 {
                     //要求ヘッダ
-                    (string, string) keyData = this.GetKeyData();
-                    string session = keyData.Item1;
+                    string session = this.GetKeyData().Item1;
                     string sReqFile = "OQSmuhvq04req_" + session + ".xml";
 
                     //医療機関コード
                     string HospCode = this.sd.appSettings.HospCode;
-                    XElement MsHead = new XElement("MessageHeader", (object)new XElement("MedicalInstitutionCode", (object)HospCode));
+                    XElement MsHead = new XElement("MessageHeader", new XElement("MedicalInstitutionCode", HospCode));
 
                     //対象受付番号
-                    XElement MsBody = new XElement("MessageBody", (object)new XElement("ReceptionNumber", (object)sUkeNo));
+                    XElement MsBody = new XElement("MessageBody", new XElement("ReceptionNumber", sUkeNo));
 
                     //XMLファイル作成
                     string FileReq = Path.Combine(this.sd.appSettings.ReqDir, sReqFile);
                     Encoding encoding = new UTF8Encoding(false);
-                    XDocument xDocument = new XDocument(new XDeclaration("1.0", encoding.WebName, ""), new object[1]
-                    {
-          (object) new XElement("XmlMsg", new object[2]
-          {
-            (object) MsHead,
-            (object) MsBody
-          })
-                    });
+                    XDocument xDocument = new XDocument(new XDeclaration("1.0", encoding.WebName, ""), new XElement("XmlMsg", MsHead, MsBody));
 
                     //バックアップ
                     FileUty.Backup(this.sd, "req", sReqFile, xDocument, encoding, "訪問 資格有効性一括取得ダウンロード要求ファイル作成");
 
                     using (XmlTextWriter xmlTextWriter = new XmlTextWriter(FileReq, encoding))
                     {
-                        xDocument.Save((XmlWriter)xmlTextWriter);
+                        xDocument.Save(xmlTextWriter);
                         if (this.sd.appSettings.ChkTrace)
-                            TraceLog.Write("訪問 資格有効性一括取得ダウンロード要求ファイル作成 " + FileReq, (Exception)null, "", MethodBase.GetCurrentMethod().Name);
+                            TraceLog.Write("訪問 資格有効性一括取得ダウンロード要求ファイル作成 " + FileReq, null, "", MethodBase.GetCurrentMethod().Name);
                     }
                     br = this.WatchHoumonYukoCheckResult(session);
                 }
@@ -1547,7 +1449,7 @@ namespace BulkConfirm
         public BulkReq WatchHoumonYukoCheckResult(string sFileKey)
         {
             BulkReq br = null;
-            string ResFile = this.ResFileSearch(string.Format("OQSmuhvq04res_{0}.*", (object)sFileKey), "訪問 資格有効性一括取得結果", 0);
+            string ResFile = this.ResFileSearch(string.Format("OQSmuhvq04res_{0}.*", sFileKey), "訪問 資格有効性一括取得結果", 0);
             if (!StrUty.NotEmpty(ResFile))
                 return br;
 
@@ -1574,18 +1476,18 @@ namespace BulkConfirm
                         {
                             //取得結果読込
                             XDocument doc = XDocument.Load(file);
-                            string resStats = StrUty.GetValue(doc.Descendants((XName)"SegmentOfResult"));
-                            date = StrUty.GetValue(doc.Descendants((XName)"ProcessExecutionTime"));
-                            string UkeNo = StrUty.GetValue(doc.Descendants((XName)"ReceptionNumber"));
-                            string count = StrUty.GetValue(doc.Descendants((XName)"NumberOfProcessingResult"));
-                            string error = StrUty.GetValue(doc.Descendants((XName)"NumberOfError"));
+                            string resStats = StrUty.GetValue(doc.Descendants("SegmentOfResult"));
+                            date = StrUty.GetValue(doc.Descendants("ProcessExecutionTime"));
+                            string UkeNo = StrUty.GetValue(doc.Descendants("ReceptionNumber"));
+                            string count = StrUty.GetValue(doc.Descendants("NumberOfProcessingResult"));
+                            string error = StrUty.GetValue(doc.Descendants("NumberOfError"));
                             RCount += StrUty.GetInt(count, 0);
                             ECount += StrUty.GetInt(error, 0);
 
                             if (resStats != "1")
                             {
                                 //エラー
-                                ErrMes = StrUty.GetValue(doc.Descendants((XName)"ErrorMessage"));
+                                ErrMes = StrUty.GetValue(doc.Descendants("ErrorMessage"));
                             }
                             else
                             {
@@ -1598,7 +1500,7 @@ namespace BulkConfirm
                         if (StrUty.NotEmpty(ErrMes))
                         {
                             writeTrace.Dispose();
-                            ErrorLog.Write(ErrMes, (Exception)null, "", MethodBase.GetCurrentMethod().Name);
+                            ErrorLog.Write(ErrMes, null, "", MethodBase.GetCurrentMethod().Name);
                         }
                         else
                         {
@@ -1622,16 +1524,16 @@ namespace BulkConfirm
                             bool bDl = false;
                             string ErrMes = "";
                             //取得結果読込
-                            string resStats = StrUty.GetValue(doc.Descendants((XName)"SegmentOfResult"));
-                            string date = StrUty.GetValue(doc.Descendants((XName)"ProcessExecutionTime"));
-                            string UkeNo = StrUty.GetValue(doc.Descendants((XName)"ReceptionNumber"));
-                            string count = StrUty.GetValue(doc.Descendants((XName)"NumberOfProcessingResult"));
-                            string error = StrUty.GetValue(doc.Descendants((XName)"NumberOfError"));
+                            string resStats = StrUty.GetValue(doc.Descendants("SegmentOfResult"));
+                            string date = StrUty.GetValue(doc.Descendants("ProcessExecutionTime"));
+                            string UkeNo = StrUty.GetValue(doc.Descendants("ReceptionNumber"));
+                            string count = StrUty.GetValue(doc.Descendants("NumberOfProcessingResult"));
+                            string error = StrUty.GetValue(doc.Descendants("NumberOfError"));
 
                             if (resStats != "1")
                             {
                                 //エラー
-                                ErrMes = StrUty.GetValue(doc.Descendants((XName)"ErrorMessage"));
+                                ErrMes = StrUty.GetValue(doc.Descendants("ErrorMessage"));
                             }
                             else
                             {
@@ -1643,7 +1545,7 @@ namespace BulkConfirm
                             if (StrUty.NotEmpty(ErrMes))
                             {
                                 writeTrace.Dispose();
-                                ErrorLog.Write(ErrMes, (Exception)null, "", MethodBase.GetCurrentMethod().Name);
+                                ErrorLog.Write(ErrMes, null, "", MethodBase.GetCurrentMethod().Name);
                             }
                             else
                             {
@@ -1682,16 +1584,14 @@ namespace BulkConfirm
                 using (new WriteTrace(betten: "オンライン診療 資格有効性一括取得要求", method: MethodBase.GetCurrentMethod().Name))
                 {
                     //要求ヘッダ
-                    (string, string) keyData = this.GetKeyData();
-                    string session = keyData.Item1;
-                    string key = keyData.Item2;
+                    var (session, key) = this.GetKeyData();
                     string sReqFile = "OQSmuquc01req_" + session + ".xml";
                     //医療機関コード
                     string HospCode = this.sd.appSettings.HospCode;
                     string date = DateTime.Now.ToString("yyyyMMdd");
 
                     //MessageHeader
-                    XElement MsHead = new XElement("MessageHeader", (object)new XElement("QualificationConfirmationDate", (object)date), (object)new XElement("MedicalInstitutionCode", (object)HospCode), (object)new XElement("ArbitraryFileIdentifier", (object)key));
+                    XElement MsHead = new XElement("MessageHeader", new XElement("QualificationConfirmationDate", date), new XElement("MedicalInstitutionCode", HospCode), new XElement("ArbitraryFileIdentifier", key));
 
                     //MessageBody
                     XElement MsBody = new XElement("MessageBody");
@@ -1752,26 +1652,19 @@ namespace BulkConfirm
                     }
 
                     //Messageタグ
-                    Encoding enc = (Encoding)new UTF8Encoding(false);
-                    XDocument dc = new XDocument(new XDeclaration("1.0", enc.WebName, ""), new object[1]
-                    {
-                        (object) new XElement("XmlMsg", new object[2]
-                        {
-                            (object) MsHead,
-                            (object) MsBody
-                        })
-                    });
+                    Encoding enc = new UTF8Encoding(false);
+                    XDocument dc = new XDocument(new XDeclaration("1.0", enc.WebName, ""), new XElement("XmlMsg", MsHead, MsBody));
 
                     //最後に要求ファイルのバックアップを残す
                     FileUty.Backup(this.sd, "req", sReqFile, dc, enc, "オンライン診療 資格有効性一括取得要求ファイル作成");
 
                     //要求ファイル作成
-                    string value1 = Path.Combine(this.sd.appSettings.ReqDir, sReqFile);
-                    using (XmlTextWriter xmlTextWriter = new XmlTextWriter(value1, enc))
+                    string FileReq = Path.Combine(this.sd.appSettings.ReqDir, sReqFile);
+                    using (XmlTextWriter xmlTextWriter = new XmlTextWriter(FileReq, enc))
                     {
-                        dc.Save((XmlWriter)xmlTextWriter);
+                        dc.Save(xmlTextWriter);
                         if (this.sd.appSettings.ChkTrace)
-                            TraceLog.Write(betten: "オンライン診療 資格有効性一括取得要求ファイル作成 " + value1, ex: null, id: "", method: MethodBase.GetCurrentMethod().Name);
+                            TraceLog.Write(betten: "オンライン診療 資格有効性一括取得要求ファイル作成 " + FileReq, ex: null, id: "", method: MethodBase.GetCurrentMethod().Name);
                     }
 
                     //結果レスポンス取得
@@ -1797,7 +1690,7 @@ namespace BulkConfirm
         {
             string sUkeNo = "";
 
-            string ResFile = this.ResFileSearch(string.Format("OQSmuquc01res_{0}.*", (object)sFileKey), "オンライン診療 資格有効性一括取得要求", 0);
+            string ResFile = this.ResFileSearch(string.Format("OQSmuquc01res_{0}.*", sFileKey), "オンライン診療 資格有効性一括取得要求", 0);
             if (!StrUty.NotEmpty(ResFile))
                 return sUkeNo;
 
@@ -1806,7 +1699,7 @@ namespace BulkConfirm
                 using (new WriteTrace("オンライン診療 資格有効性一括取得要求結果読込", MethodBase.GetCurrentMethod().Name))
                 {
                     using (TempFile tempFile = new TempFile(ResFile))
-                        sUkeNo = StrUty.GetValue(XDocument.Load(tempFile.path).Descendants((XName)"ReceptionNumber"));
+                        sUkeNo = StrUty.GetValue(XDocument.Load(tempFile.path).Descendants("ReceptionNumber"));
                 }
                 //バックアップ
                 FileUty.Backup(this.sd, "res", ResFile, "オンライン診療 資格有効性一括取得要求結果読込");
@@ -1834,38 +1727,29 @@ namespace BulkConfirm
                 using (new WriteTrace("オンライン診療 資格有効性一括取得ダウンロード要求", MethodBase.GetCurrentMethod().Name))
                 {
                     //要求ヘッダ
-                    (string, string) keyData = this.GetKeyData();
-                    string session = keyData.Item1;
-                    string key = keyData.Item2;
+                    var (session, key) = this.GetKeyData();
                     string sReqFile = "OQSmuquc02req_" + session + ".xml";
 
                     //医療機関コード
                     string HospCode = this.sd.appSettings.HospCode;
-                    XElement MsHead = new XElement("MessageHeader", (object)new XElement("MedicalInstitutionCode", (object)HospCode), (object)new XElement("ArbitraryFileIdentifier", (object)key));
+                    XElement MsHead = new XElement("MessageHeader", new XElement("MedicalInstitutionCode", HospCode), new XElement("ArbitraryFileIdentifier", key));
 
                     //対象受付番号
-                    XElement MsBody = new XElement("MessageBody", (object)new XElement("ReceptionNumber", (object)sUkeNo));
+                    XElement MsBody = new XElement("MessageBody", new XElement("ReceptionNumber", sUkeNo));
 
                     //XMLファイル作成
                     string FileReq = Path.Combine(this.sd.appSettings.ReqDir, sReqFile);
                     Encoding encoding = new UTF8Encoding(false);
-                    XDocument xDocument = new XDocument(new XDeclaration("1.0", encoding.WebName, ""), new object[1]
-                    {
-          (object) new XElement("XmlMsg", new object[2]
-          {
-            (object) MsHead,
-            (object) MsBody
-          })
-                    });
+                    XDocument xDocument = new XDocument(new XDeclaration("1.0", encoding.WebName, ""), new XElement("XmlMsg", MsHead, MsBody));
 
                     //バックアップ
                     FileUty.Backup(this.sd, "req", sReqFile, xDocument, encoding, "オンライン診療 資格有効性一括取得ダウンロード要求ファイル作成");
 
                     using (XmlTextWriter xmlTextWriter = new XmlTextWriter(FileReq, encoding))
                     {
-                        xDocument.Save((XmlWriter)xmlTextWriter);
+                        xDocument.Save(xmlTextWriter);
                         if (this.sd.appSettings.ChkTrace)
-                            TraceLog.Write("オンライン診療 資格有効性一括取得ダウンロード要求ファイル作成 " + FileReq, (Exception)null, "", MethodBase.GetCurrentMethod().Name);
+                            TraceLog.Write("オンライン診療 資格有効性一括取得ダウンロード要求ファイル作成 " + FileReq, null, "", MethodBase.GetCurrentMethod().Name);
                     }
                     br = this.WatchOnlineYukoCheckResult(session);
                 }
@@ -1886,7 +1770,7 @@ namespace BulkConfirm
         {
             BulkReq br = null;
 
-            string ResFile = this.ResFileSearch(string.Format("OQSmuquc02res_{0}.*", (object)sFileKey), "オンライン診療 資格有効性一括取得結果", 0);
+            string ResFile = this.ResFileSearch(string.Format("OQSmuquc02res_{0}.*", sFileKey), "オンライン診療 資格有効性一括取得結果", 0);
             if (!StrUty.NotEmpty(ResFile))
                 return br;
 
@@ -1915,18 +1799,18 @@ namespace BulkConfirm
                         {
                             //取得結果読込
                             XDocument doc = XDocument.Load(file);
-                            string resStats = StrUty.GetValue(doc.Descendants((XName)"SegmentOfResult"));
-                            date = StrUty.GetValue(doc.Descendants((XName)"ProcessExecutionTime"));
-                            string UkeNo = StrUty.GetValue(doc.Descendants((XName)"ReceptionNumber"));
-                            string count = StrUty.GetValue(doc.Descendants((XName)"NumberOfProcessingResult"));
-                            string error = StrUty.GetValue(doc.Descendants((XName)"NumberOfError"));
+                            string resStats = StrUty.GetValue(doc.Descendants("SegmentOfResult"));
+                            date = StrUty.GetValue(doc.Descendants("ProcessExecutionTime"));
+                            string UkeNo = StrUty.GetValue(doc.Descendants("ReceptionNumber"));
+                            string count = StrUty.GetValue(doc.Descendants("NumberOfProcessingResult"));
+                            string error = StrUty.GetValue(doc.Descendants("NumberOfError"));
                             RCount += StrUty.GetInt(count, 0);
                             ECount += StrUty.GetInt(error, 0);
 
                             if (resStats != "1")
                             {
                                 //エラー
-                                ErrMes = StrUty.GetValue(doc.Descendants((XName)"ErrorMessage"));
+                                ErrMes = StrUty.GetValue(doc.Descendants("ErrorMessage"));
                             }
                             else
                             {
@@ -1940,7 +1824,7 @@ namespace BulkConfirm
                         if (StrUty.NotEmpty(ErrMes))
                         {
                             writeTrace.Dispose();
-                            ErrorLog.Write(ErrMes, (Exception)null, "", MethodBase.GetCurrentMethod().Name);
+                            ErrorLog.Write(ErrMes, null, "", MethodBase.GetCurrentMethod().Name);
                         }
                         else
                         {
@@ -1963,16 +1847,16 @@ namespace BulkConfirm
                             bool bDl = false;
                             string ErrMes = "";
                             //取得結果読込
-                            string resStats = StrUty.GetValue(doc.Descendants((XName)"SegmentOfResult"));
-                            string date = StrUty.GetValue(doc.Descendants((XName)"ProcessExecutionTime"));
-                            string UkeNo = StrUty.GetValue(doc.Descendants((XName)"ReceptionNumber"));
-                            string count = StrUty.GetValue(doc.Descendants((XName)"NumberOfProcessingResult"));
-                            string error = StrUty.GetValue(doc.Descendants((XName)"NumberOfError"));
+                            string resStats = StrUty.GetValue(doc.Descendants("SegmentOfResult"));
+                            string date = StrUty.GetValue(doc.Descendants("ProcessExecutionTime"));
+                            string UkeNo = StrUty.GetValue(doc.Descendants("ReceptionNumber"));
+                            string count = StrUty.GetValue(doc.Descendants("NumberOfProcessingResult"));
+                            string error = StrUty.GetValue(doc.Descendants("NumberOfError"));
 
                             if (resStats != "1")
                             {
                                 //エラー
-                                ErrMes = StrUty.GetValue(doc.Descendants((XName)"ErrorMessage"));
+                                ErrMes = StrUty.GetValue(doc.Descendants("ErrorMessage"));
                             }
                             else
                             {
@@ -1984,7 +1868,7 @@ namespace BulkConfirm
                             if (StrUty.NotEmpty(ErrMes))
                             {
                                 writeTrace.Dispose();
-                                ErrorLog.Write(ErrMes, (Exception)null, "", MethodBase.GetCurrentMethod().Name);
+                                ErrorLog.Write(ErrMes, null, "", MethodBase.GetCurrentMethod().Name);
                             }
                             else
                             {
@@ -2009,7 +1893,7 @@ namespace BulkConfirm
         }
         public string CreateKangoYukoCheckRequest(List<PTList> ppt)
         {
-            bool bAnd;
+            bool bAdded;
             string sUkeNo = "";
             string sWarn = "";
             Program.sErrMes = "";
@@ -2020,9 +1904,7 @@ namespace BulkConfirm
                 using (new WriteTrace(betten: "訪問看護 資格有効性一括取得要求", method: MethodBase.GetCurrentMethod().Name))
                 {
                     //要求ヘッダ
-                    (string, string) keyData = this.GetKeyData();
-                    string session = keyData.Item1;
-                    string key = keyData.Item2;
+                    var (session, key) = this.GetKeyData();
                     string sReqFile = "OQSmuhvq03req_" + session + ".xml";
                     //医療機関コード
                     string HospCode = this.sd.appSettings.HospCode;
@@ -2030,8 +1912,8 @@ namespace BulkConfirm
 
                     //MessageHeader
                     XElement MsHead = new XElement("MessageHeader",
-                        new XElement("QualificationConfirmationDate", (object)date),
-                        new XElement("MedicalInstitutionCode", (object)HospCode),
+                        new XElement("QualificationConfirmationDate", date),
+                        new XElement("MedicalInstitutionCode", HospCode),
                         new XElement("ArbitraryFileIdentifier", key)
                         );
                     //MessageBody
@@ -2045,7 +1927,7 @@ namespace BulkConfirm
 
                             qu = qkan.GetPatientData(pt.ID);
 
-                            bAnd = false;
+                            bAdded = false;
 
                             //保険問い合わせ
                             if (StrUty.NotEmpty(qu.Patient_Id))
@@ -2071,13 +1953,13 @@ namespace BulkConfirm
                                                 new XElement("ArbitraryIdentifier", pt.ID)
                                                 );
                                         MsBody.Add(xItem);
-                                        bAnd = true;
+                                        bAdded = true;
                                     }
                                 }
 
                                 // A public-aid item is tried only when no insurance item was
                                 // added, so each user contributes at most one search entry.
-                                if (!bAnd)
+                                if (!bAdded)
                                 {
                                     //公費情報
                                     qu.KouhiList = qu.KouhiList.OrderByDescending(x => x.StartDate).ToList();
@@ -2095,7 +1977,7 @@ namespace BulkConfirm
                                                     new XElement("ArbitraryIdentifier", pt.ID)
                                                     );
                                             MsBody.Add(xKoItem);
-                                            bAnd = true;
+                                            bAdded = true;
 
                                             //該当生保を使っていたら最新の一件を持つ
                                             break;
@@ -2104,9 +1986,9 @@ namespace BulkConfirm
                                 }
 
                             }
-                            if (!bAnd)
+                            if (!bAdded)
                             {
-                                sWarn += string.Format("\r\n[番号:{0} 名前:{1}]", (object)pt.PtID, (object)pt.Name);
+                                sWarn += string.Format("\r\n[番号:{0} 名前:{1}]", pt.PtID, pt.Name);
                             }
                         }
                     }
@@ -2121,26 +2003,19 @@ namespace BulkConfirm
                     MsBody.Add(new XElement("MedicalTreatmentFlag", 2));
 
                     //Messageタグ
-                    Encoding enc = (Encoding)new UTF8Encoding(false);
-                    XDocument dc = new XDocument(new XDeclaration("1.0", enc.WebName, ""), new object[1]
-                    {
-                (object) new XElement("XmlMsg", new object[2]
-                {
-                  (object) MsHead,
-                  (object) MsBody
-                })
-                    });
+                    Encoding enc = new UTF8Encoding(false);
+                    XDocument dc = new XDocument(new XDeclaration("1.0", enc.WebName, ""), new XElement("XmlMsg", MsHead, MsBody));
 
                     //最後に要求ファイルのバックアップを残す
                     FileUty.Backup(this.sd, "req", sReqFile, dc, enc, "訪問看護 資格有効性一括取得要求ファイル作成");
 
                     //要求ファイル作成
-                    string value1 = Path.Combine(this.sd.appSettings.ReqDir, sReqFile);
-                    using (XmlTextWriter xmlTextWriter = new XmlTextWriter(value1, enc))
+                    string FileReq = Path.Combine(this.sd.appSettings.ReqDir, sReqFile);
+                    using (XmlTextWriter xmlTextWriter = new XmlTextWriter(FileReq, enc))
                     {
-                        dc.Save((XmlWriter)xmlTextWriter);
+                        dc.Save(xmlTextWriter);
                         if (this.sd.appSettings.ChkTrace)
-                            TraceLog.Write(betten: "訪問看護 資格有効性一括取得要求ファイル作成 " + value1, ex: null, id: "", method: MethodBase.GetCurrentMethod().Name);
+                            TraceLog.Write(betten: "訪問看護 資格有効性一括取得要求ファイル作成 " + FileReq, ex: null, id: "", method: MethodBase.GetCurrentMethod().Name);
                     }
 
                     //結果レスポンス取得
@@ -2170,7 +2045,7 @@ namespace BulkConfirm
         {
             string sUkeNo = "";
 
-            string ResFile = this.ResFileSearch(string.Format("OQSmuhvq03res_{0}.*", (object)sFileKey), "訪問看護 資格有効性一括取得要求", 0);
+            string ResFile = this.ResFileSearch(string.Format("OQSmuhvq03res_{0}.*", sFileKey), "訪問看護 資格有効性一括取得要求", 0);
             if (!StrUty.NotEmpty(ResFile))
                 return sUkeNo;
 
@@ -2179,7 +2054,7 @@ namespace BulkConfirm
                 using (new WriteTrace("訪問看護 資格有効性一括取得要求結果読込", MethodBase.GetCurrentMethod().Name))
                 {
                     using (TempFile tempFile = new TempFile(ResFile))
-                        sUkeNo = StrUty.GetValue(XDocument.Load(tempFile.path).Descendants((XName)"ReceptionNumber"));
+                        sUkeNo = StrUty.GetValue(XDocument.Load(tempFile.path).Descendants("ReceptionNumber"));
                 }
                 //バックアップ
                 FileUty.Backup(this.sd, "res", ResFile, "訪問看護 資格有効性一括取得要求結果読込");
@@ -2207,32 +2082,23 @@ namespace BulkConfirm
                     string HospCode = this.sd.appSettings.HospCode;
 
                     //要求ヘッダ
-                    (string, string) keyData = this.GetKeyData();
-                    string session = keyData.Item1;
-                    string key = keyData.Item2;
+                    var (session, key) = this.GetKeyData();
 
                     string sReqFile = "OQSsiinq01req_" + session + ".xml";
 
                     XElement MsHead = new XElement("MessageHeader",
-                        (object)new XElement("MedicalInstitutionCode", (object)HospCode),
-                        (object)new XElement("ArbitraryFileIdentifier", (object)key));
+                        new XElement("MedicalInstitutionCode", HospCode),
+                        new XElement("ArbitraryFileIdentifier", key));
                     
                     XElement MsBody = new XElement("MessageBody",
-                        (object)new XElement("InquiryFlag", (object)"00"));
+                        new XElement("InquiryFlag", "00"));
                     
-                    Encoding enc = (Encoding)new UTF8Encoding(false);
-                    XDocument dc = new XDocument(new XDeclaration("1.0", enc.WebName, ""), new object[1]
-                    {
-                (object) new XElement("XmlMsg", new object[2]
-                {
-                  (object) MsHead,
-                  (object) MsBody
-                })
-                    });
+                    Encoding enc = new UTF8Encoding(false);
+                    XDocument dc = new XDocument(new XDeclaration("1.0", enc.WebName, ""), new XElement("XmlMsg", MsHead, MsBody));
                     string fileName = Path.Combine(this.sd.appSettings.ReqDir, sReqFile);
                     using (XmlTextWriter xmlTextWriter = new XmlTextWriter(fileName, enc))
                     {
-                        dc.Save((XmlWriter)xmlTextWriter);
+                        dc.Save(xmlTextWriter);
                         if (this.sd.appSettings.ChkTrace)
                             TraceLog.Write(betten: "疎通チェック要求ファイル作成 " + fileName, ex: null, id: "", method: MethodBase.GetCurrentMethod().Name);
                     }
@@ -2257,7 +2123,7 @@ namespace BulkConfirm
             // The connectivity check keeps no backup of its response. It only deletes it.
             bool bRet = false;
 
-            string ResFile = ResFileSearch(string.Format("OQSsiinq01res_{0}.*", (object)sFileKey), "疎通チェック", 0);
+            string ResFile = ResFileSearch(string.Format("OQSsiinq01res_{0}.*", sFileKey), "疎通チェック", 0);
             if (StrUty.NotEmpty(ResFile))
             {
                 try
@@ -2268,14 +2134,14 @@ namespace BulkConfirm
                         {
                             XDocument doc = XDocument.Load(tempFile.path);
 
-                            string resStats = StrUty.GetValue(doc.Descendants((XName)"SegmentOfResult"));
+                            string resStats = StrUty.GetValue(doc.Descendants("SegmentOfResult"));
 
                             // A failed check logs the service message only when tracing is on. The
                             // caller just sees false.
                             if (resStats != "1")
                             {
                                 if (this.sd.appSettings.ChkTrace)
-                                    TraceLog.Write(StrUty.GetValue(doc.Descendants((XName)"ErrorMessage")), (Exception)null, "", MethodBase.GetCurrentMethod().Name);
+                                    TraceLog.Write(StrUty.GetValue(doc.Descendants("ErrorMessage")), null, "", MethodBase.GetCurrentMethod().Name);
                             }
                             else
                             {
@@ -2308,16 +2174,14 @@ namespace BulkConfirm
                     //MessageHeader
                     string HospCode = this.sd.appSettings.HospCode;
                     //要求ヘッダ
-                    (string, string) keyData = this.GetKeyData();
-                    string session = keyData.Item1;
-                    string key = keyData.Item2;
+                    var (session, key) = this.GetKeyData();
 
                     DateTime dt = DateTime.Now;
                     // PDFMonth is how many months to cover, counting the current one. For example,
                     // PDFMonth 3 gives an offset of -2, so the range starts two months back and
                     // ends this month, both as yyyyMM.
-                    int iKanja = ((int)this.sd.appSettings.PDFMonth - 1) * -1;
-                    string sFrom = dt.AddMonths(iKanja).ToString("yyyyMM");
+                    int iMonthOffset = ((int)this.sd.appSettings.PDFMonth - 1) * -1;
+                    string sFrom = dt.AddMonths(iMonthOffset).ToString("yyyyMM");
                     string sTo = dt.ToString("yyyyMM");
 
                     string sReqFile = "YZKsiquc01req_" + session + ".xml";
@@ -2333,21 +2197,14 @@ namespace BulkConfirm
                         new XElement("ArbitraryFileIdentifier", key));
 
                     XElement MsBody = new XElement("MessageBody",
-                        (object)new XElement("StartDate", sFrom),
-                        (object)new XElement("EndDate", sTo),
-                        (object)new XElement("FileCategory", iType.ToString()),
-                        (object)new XElement("PrDiInfClassification", iSyohou.ToString()),
-                        (object)new XElement("MedicalTreatmentFlag", iKbn.ToString()));
+                        new XElement("StartDate", sFrom),
+                        new XElement("EndDate", sTo),
+                        new XElement("FileCategory", iType.ToString()),
+                        new XElement("PrDiInfClassification", iSyohou.ToString()),
+                        new XElement("MedicalTreatmentFlag", iKbn.ToString()));
 
-                    Encoding enc = (Encoding)new UTF8Encoding(false);
-                    XDocument dc = new XDocument(new XDeclaration("1.0", enc.WebName, ""), new object[1]
-                    {
-                (object) new XElement("XmlMsg", new object[2]
-                {
-                  (object) MsHead,
-                  (object) MsBody
-                })
-                    });
+                    Encoding enc = new UTF8Encoding(false);
+                    XDocument dc = new XDocument(new XDeclaration("1.0", enc.WebName, ""), new XElement("XmlMsg", MsHead, MsBody));
 
                     //管理用にバックアップ
                     FileUty.Backup(this.sd, "req", sReqFile, dc, enc, "薬剤情報要求バックアップファイル作成");
@@ -2383,7 +2240,7 @@ namespace BulkConfirm
             string ResFile = "";
             string sRet = "";
 
-            string ResFilePattern = string.Format("YZKsiquc01res_{0}.*", (object)sFileKey);
+            string ResFilePattern = string.Format("YZKsiquc01res_{0}.*", sFileKey);
 
             ResFile = ResFileSearch(ResFilePattern, "薬剤・診療情報", 0);
             if (StrUty.NotEmpty(ResFile))
@@ -2420,8 +2277,8 @@ namespace BulkConfirm
                     XDocument doc = XDocument.Load(sResFile);
 
                     //結果コード9(エラー)以外は処理
-                    string ResultCode = StrUty.GetValue(doc.Descendants((XName)"ResultCode"));
-                    string ErrCode = StrUty.GetValue(doc.Descendants((XName)"MessageId"));
+                    string ResultCode = StrUty.GetValue(doc.Descendants("ResultCode"));
+                    string ErrCode = StrUty.GetValue(doc.Descendants("MessageId"));
 
                     // Only ResultCode "9" yields a message. Any other code returns "", and the XML
                     // is still backed up and deleted.
@@ -2438,7 +2295,7 @@ namespace BulkConfirm
                                 break;
 
                             default:
-                                sRet = StrUty.GetValue(doc.Descendants((XName)"MessageContents"));
+                                sRet = StrUty.GetValue(doc.Descendants("MessageContents"));
                                 break;
                         }
                     }
@@ -2476,9 +2333,7 @@ namespace BulkConfirm
                     //MessageHeader
                     string HospCode = this.sd.appSettings.HospCode;
                     //要求ヘッダ
-                    (string, string) keyData = this.GetKeyData();
-                    string session = keyData.Item1;
-                    string key = keyData.Item2;
+                    var (session, key) = this.GetKeyData();
 
                     string sReqFile = "TKKsiquc01req_" + session + ".xml";
                     string sResFile = "TKKsiquc01res_" + session + ".xml";
@@ -2496,15 +2351,8 @@ namespace BulkConfirm
                         new XElement("FileCategory", "1"),
                         new XElement("MedicalTreatmentFlag", iKbn.ToString()));
 
-                    Encoding enc = (Encoding)new UTF8Encoding(false);
-                    XDocument dc = new XDocument(new XDeclaration("1.0", enc.WebName, ""), new object[1]
-                    {
-                (object) new XElement("XmlMsg", new object[2]
-                {
-                  (object) MsHead,
-                  (object) MsBody
-                })
-                    });
+                    Encoding enc = new UTF8Encoding(false);
+                    XDocument dc = new XDocument(new XDeclaration("1.0", enc.WebName, ""), new XElement("XmlMsg", MsHead, MsBody));
 
                     //管理用にバックアップ
                     FileUty.Backup(this.sd, "req", sReqFile, dc, enc, "健診情報要求ファイル作成");
@@ -2514,7 +2362,7 @@ namespace BulkConfirm
                     //XDocumentからファイル作成
                     using (XmlTextWriter xmlTextWriter = new XmlTextWriter(sNewFile, enc))
                     {
-                        dc.Save((XmlWriter)xmlTextWriter);
+                        dc.Save(xmlTextWriter);
                         if (this.sd.appSettings.ChkTrace)
                             TraceLog.Write(betten: "健診情報要求ファイル作成 " + sNewFile, ex: null, id: "", method: MethodBase.GetCurrentMethod().Name);
                     }
@@ -2539,7 +2387,7 @@ namespace BulkConfirm
             string ResFile = "";
             string sRet = "";
 
-            string ResFilePattern = string.Format("TKKsiquc01res_{0}.*", (object)sFileKey);
+            string ResFilePattern = string.Format("TKKsiquc01res_{0}.*", sFileKey);
 
             ResFile = ResFileSearch(ResFilePattern, "健診情報", 0);
             if (StrUty.NotEmpty(ResFile))
@@ -2578,8 +2426,8 @@ namespace BulkConfirm
                     XDocument doc = XDocument.Load(sResFile);
 
                     //結果コード9(エラー)以外は処理
-                    string ResultCode = StrUty.GetValue(doc.Descendants((XName)"ResultCode"));
-                    string ErrCode = StrUty.GetValue(doc.Descendants((XName)"MessageId"));
+                    string ResultCode = StrUty.GetValue(doc.Descendants("ResultCode"));
+                    string ErrCode = StrUty.GetValue(doc.Descendants("MessageId"));
 
                     if (ResultCode == "9")
                     {
@@ -2633,37 +2481,30 @@ namespace BulkConfirm
 
                     //MessageHeader
                     XElement MsHead = new XElement("MessageHeader",
-                        new XElement("MedicalInstitutionCode", (object)hor.MsHead.MedicalInstitutionCode),
-                        new XElement("ArbitraryFileIdentifier", (object)hor.MsHead.ArbitraryFileIdentifier),
-                        new XElement("ProcessExecutionTime", (object)hor.MsHead.ProcessExecutionTime),
-                        new XElement("QualificationConfirmationDate", (object)hor.MsHead.QualificationConfirmationDate),
-                        new XElement("ReferenceClassification", (object)hor.MsHead.ReferenceClassification),
-                        new XElement("SegmentOfResult", (object)hor.MsHead.SegmentOfResult),
-                        new XElement("CharacterCodeIdentifier", (object)hor.MsHead.CharacterCodeIdentifier)
+                        new XElement("MedicalInstitutionCode", hor.MsHead.MedicalInstitutionCode),
+                        new XElement("ArbitraryFileIdentifier", hor.MsHead.ArbitraryFileIdentifier),
+                        new XElement("ProcessExecutionTime", hor.MsHead.ProcessExecutionTime),
+                        new XElement("QualificationConfirmationDate", hor.MsHead.QualificationConfirmationDate),
+                        new XElement("ReferenceClassification", hor.MsHead.ReferenceClassification),
+                        new XElement("SegmentOfResult", hor.MsHead.SegmentOfResult),
+                        new XElement("CharacterCodeIdentifier", hor.MsHead.CharacterCodeIdentifier)
                         );
                     //MessageBody
                     string sResultList = hor.ResultList.ToString();
 
                     XElement MsBody = new XElement("MessageBody",
-                        new XElement("PrescriptionIssueSelect", (object)hor.MsBody.PrescriptionIssueSelect),
-                        new XElement("ProcessingResultStatus", (object)hor.MsBody.ProcessingResultStatus),
-                        new XElement("QualificationValidity", (object)hor.MsBody.QualificationValidity),
+                        new XElement("PrescriptionIssueSelect", hor.MsBody.PrescriptionIssueSelect),
+                        new XElement("ProcessingResultStatus", hor.MsBody.ProcessingResultStatus),
+                        new XElement("QualificationValidity", hor.MsBody.QualificationValidity),
                         //子要素以下を変数から作って追加
                         XElement.Parse(sResultList)
                         );
 
                     //ファイル書き出し
-                    Encoding enc = (Encoding)new UTF8Encoding(false);
+                    Encoding enc = new UTF8Encoding(false);
                     // standalone="no" is declared only on this file. The request files leave it
                     // empty.
-                    XDocument dc = new XDocument(new XDeclaration("1.0", enc.WebName, "no"), new object[1]
-                        {
-                            (object) new XElement("XmlMsg", new object[2]
-                            {
-                              (object) MsHead,
-                              (object) MsBody
-                            })
-                        });
+                    XDocument dc = new XDocument(new XDeclaration("1.0", enc.WebName, "no"), new XElement("XmlMsg", MsHead, MsBody));
 
                     using (XmlTextWriter writer = new XmlTextWriter(fileName, enc))
                     {
@@ -2705,9 +2546,7 @@ namespace BulkConfirm
                     string HospCode = this.sd.appSettings.HospCode;
 
                     //要求ヘッダ
-                    (string, string) keyData = this.GetKeyData();
-                    string session = keyData.Item1;
-                    string key = keyData.Item2;
+                    var (session, key) = this.GetKeyData();
 
                     string sReqFile = "OQSsiems01req_" + session + ".xml";
 
@@ -2755,15 +2594,8 @@ namespace BulkConfirm
                             new XElement("EmergencyViewAuth", "1"),
                             new XElement("StatusOfEmergencyCon", Results));
 
-                    Encoding enc = (Encoding)new UTF8Encoding(false);
-                    XDocument dc = new XDocument(new XDeclaration("1.0", enc.WebName, ""), new object[1]
-                    {
-                (object) new XElement("XmlMsg", new object[2]
-                {
-                  (object) MsHead,
-                  (object) MsBody
-                })
-                    });
+                    Encoding enc = new UTF8Encoding(false);
+                    XDocument dc = new XDocument(new XDeclaration("1.0", enc.WebName, ""), new XElement("XmlMsg", MsHead, MsBody));
 
                     //管理用にバックアップ
                     FileUty.Backup(this.sd, "req", sReqFile, dc, enc, "救急時医療情報要求バックアップファイル作成");
@@ -2801,7 +2633,7 @@ namespace BulkConfirm
 
             string sRet = "";
 
-            string ResFilePattern = string.Format("OQSsiems01res_{0}.*", (object)sFileKey);
+            string ResFilePattern = string.Format("OQSsiems01res_{0}.*", sFileKey);
 
             ResFile = ResFileSearch(ResFilePattern, "救急時医療情報", 0);
             if (StrUty.NotEmpty(ResFile))
@@ -2852,19 +2684,19 @@ namespace BulkConfirm
 
                                 string ErrMes = "";
                                 //取得結果読込
-                                string resStats = StrUty.GetValue(doc.Descendants((XName)"SegmentOfResult"));
-                                string date = StrUty.GetValue(doc.Descendants((XName)"ProcessExecutionTime"));
-                                string UkeNo = StrUty.GetValue(doc.Descendants((XName)"ReceptionNumber"));
-                                string count = StrUty.GetValue(doc.Descendants((XName)"NumberOfProcessingResult"));
+                                string resStats = StrUty.GetValue(doc.Descendants("SegmentOfResult"));
+                                string date = StrUty.GetValue(doc.Descendants("ProcessExecutionTime"));
+                                string UkeNo = StrUty.GetValue(doc.Descendants("ReceptionNumber"));
+                                string count = StrUty.GetValue(doc.Descendants("NumberOfProcessingResult"));
 
                                 if (resStats != "1")
                                 {
                                     //エラー
-                                    ErrMes = StrUty.GetValue(doc.Descendants((XName)"ErrorMessage"));
+                                    ErrMes = StrUty.GetValue(doc.Descendants("ErrorMessage"));
                                 }
                                 else
                                 {
-                                    ErrMes = StrUty.GetValue(doc.Descendants((XName)"ProcessingResultMessage"));
+                                    ErrMes = StrUty.GetValue(doc.Descendants("ProcessingResultMessage"));
 
                                     if (StrUty.IsEmpty(ErrMes))
                                         FileUty.Save(this.sd, "result", sDateNm, Path.GetFileName(file), doc, encoding, "救急時医療情報取得結果保存");
@@ -2873,7 +2705,7 @@ namespace BulkConfirm
 
                                 if (StrUty.NotEmpty(ErrMes))
                                 {
-                                    ErrorLog.Write(ErrMes, (Exception)null, "", MethodBase.GetCurrentMethod().Name);
+                                    ErrorLog.Write(ErrMes, null, "", MethodBase.GetCurrentMethod().Name);
                                 }
                                 // sRet holds the message of the last XML read. "" means no XML
                                 // reported a problem.
