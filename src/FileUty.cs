@@ -375,10 +375,10 @@ namespace BulkConfirm
                 Encoding encoding = replaceEncoding(cp);
 
                 // サロゲートペアの場合、2文字とカウントされる
-                string x = encoding.GetString(bytes);
+                string decoded = encoding.GetString(bytes);
 
                 // UTF-8に変換したときのバイト数でチェック
-                int len = Encoding.UTF8.GetByteCount(x);
+                int len = Encoding.UTF8.GetByteCount(decoded);
 
                 // 最小のバイト数のEncoding
                 if (len < min)

@@ -289,7 +289,7 @@ namespace BulkConfirm
                 return;
             }
 
-            var ptid = this.txSearch.Text.Trim();
+            var searchText = this.txSearch.Text.Trim();
             // The lookup source comes from the mapped list kind, not from the raw combo index.
             var ptListKbn = StrUty.GetPtlistIndex(this.cbKbn.SelectedIndex);
             this.Cursor = Cursors.WaitCursor;
@@ -298,22 +298,22 @@ namespace BulkConfirm
                 // Kinds 1 and 3 search WebQKAN. All other kinds search the billing system.
                 if (ptListKbn == 1 || ptListKbn == 3)
                 {
-                    this.GetQkanUser(ptid);
+                    this.GetQkanUser(searchText);
                 }
                 else
                 {
-                    this.GetOrcaUser(ptid);
+                    this.GetOrcaUser(searchText);
                 }
             }
             else if (this.comboBox1.SelectedIndex == 1)
             {
                 if (ptListKbn == 1 || ptListKbn == 3)
                 {
-                    this.GetQkanUserName(ptid);
+                    this.GetQkanUserName(searchText);
                 }
                 else
                 {
-                    this.GetOrcaUserName(ptid);
+                    this.GetOrcaUserName(searchText);
                 }
             }
 
@@ -775,14 +775,14 @@ namespace BulkConfirm
                 this.dgvPtList.Rows.RemoveAt(i);
                 // Only the first entry with a matching ID is removed. The break must follow
                 // Remove, because continuing a foreach over a modified List throws.
-                foreach (var pTList in this.ptt.ArrayPTList)
+                foreach (var pt in this.ptt.ArrayPTList)
                 {
-                    if (pTList.ID != uid)
+                    if (pt.ID != uid)
                     {
                         continue;
                     }
 
-                    this.ptt.ArrayPTList.Remove(pTList);
+                    this.ptt.ArrayPTList.Remove(pt);
                     break;
                 }
             }
@@ -799,8 +799,8 @@ namespace BulkConfirm
 
             // Clicking any cell in a row toggles its select flag. Header clicks (RowIndex -1) are
             // ignored above.
-            var flag = (bool)this.dgvPtList.Rows[e.RowIndex].Cells[0].Value;
-            this.dgvPtList.Rows[e.RowIndex].Cells[0].Value = !flag;
+            var isChecked = (bool)this.dgvPtList.Rows[e.RowIndex].Cells[0].Value;
+            this.dgvPtList.Rows[e.RowIndex].Cells[0].Value = !isChecked;
         }
 
         private void comboBox1_SelectedIndexChanged(object sender, EventArgs e)
@@ -815,8 +815,7 @@ namespace BulkConfirm
             {
                 using (var openFileDialog = new OpenFileDialog())
                 {
-                    var str = "CSVファイルを選択";
-                    openFileDialog.Title = str;
+                    openFileDialog.Title = "CSVファイルを選択";
                     openFileDialog.InitialDirectory = "C:\\";
                     openFileDialog.Filter = "CSVファイル|*.csv";
                     if (openFileDialog.ShowDialog() == DialogResult.OK)
@@ -848,21 +847,20 @@ namespace BulkConfirm
                     return;
                 }
 
-                string text;
-                while ((text = streamReader.ReadLine()) != null)
+                string line;
+                while ((line = streamReader.ReadLine()) != null)
                 {
-                    var array = text.Split(',');
+                    var fields = line.Split(',');
                     // Fields used are 1 number, 2 name, 3 sex, 4 birth and 14 kana. A row with
                     // fewer than 15 fields throws out of this method.
-                    var ptid = array[1].ToString();
-                    var name = array[2].ToString();
-                    var kana = array[14].ToString();
-                    var sex = StrUty.GetSexCode(array[3].ToString());
-                    var birth = array[4].ToString();
+                    var ptid = fields[1];
+                    var name = fields[2];
+                    var kana = fields[14];
+                    var sex = StrUty.GetSexCode(fields[3]);
+                    var birth = fields[4];
                     // The patient number serves as both ID and PtID, so duplicates among CSV
                     // entries are matched by number.
-                    var pTList = new PTList(ptid, ptid, name, kana, birth, sex);
-                    list.Add(pTList);
+                    list.Add(new PTList(ptid, ptid, name, kana, birth, sex));
                 }
             }
 
@@ -890,10 +888,10 @@ namespace BulkConfirm
                         }
 
                         var pid = AddPt.PtID;
-                        var name2 = $"{AddPt.Name}({AddPt.Kana})";
-                        var sex2 = StrUty.GetSex(AddPt.Sex);
-                        var birth2 = StrUty.GetWarekiAlpha(AddPt.Birth);
-                        this.dgvPtList.Rows.Add(false, pid, name2, sex2, birth2, AddPt.ID);
+                        var name = $"{AddPt.Name}({AddPt.Kana})";
+                        var sex = StrUty.GetSex(AddPt.Sex);
+                        var birth = StrUty.GetWarekiAlpha(AddPt.Birth);
+                        this.dgvPtList.Rows.Add(false, pid, name, sex, birth, AddPt.ID);
                         this.ptt.ArrayPTList.Add(AddPt);
                         this.bSave = false;
                         count++;

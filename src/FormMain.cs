@@ -1138,11 +1138,11 @@ namespace BulkConfirm {
 				foreach (BulkReq br in Program.brTable.BulkReqList.ToArray()) {
 					if(br != null && !br.Checked) {
 						string ukeNo = br.UkeNo;
-						string p = System.IO.Path.Combine(Application.StartupPath, "result", ukeNo);
+						string resultDir = System.IO.Path.Combine(Application.StartupPath, "result", ukeNo);
 						// An existing result folder named after the reception number means the
 						// results are already stored. The entry is marked checked without asking
 						// the service again.
-						if (!Directory.Exists(p)) {
+						if (!Directory.Exists(resultDir)) {
 							GetResult(br);
 						}
 						else {
@@ -1173,8 +1173,8 @@ namespace BulkConfirm {
 			if (br != null) {
 				string ukeNo = br.UkeNo;
 
-				string p = System.IO.Path.Combine(Application.StartupPath, "result", ukeNo);
-				if (Directory.Exists(p)) {
+				string resultDir = System.IO.Path.Combine(Application.StartupPath, "result", ukeNo);
+				if (Directory.Exists(resultDir)) {
 					//結果表示
 					this.ShowMessage("", "取得結果読み込み中．．．");
 					this.Cursor = Cursors.WaitCursor;
@@ -1288,7 +1288,7 @@ namespace BulkConfirm {
 								ReadBulkReqList();
 
 								//完了していたら結果表示する
-								if (Directory.Exists(p)) {
+								if (Directory.Exists(resultDir)) {
 									if (br.Kbn == "医療扶助") {
 										using (FormResult frm = new FormResult()) {
 											frm.pUkeNo = ukeNo;
@@ -1471,11 +1471,11 @@ namespace BulkConfirm {
 			if(this.dgvReqList.SelectedRows.Count > 0 &&
 				Program.GetCurrentBR() != null) {
 				if(MessageBox.Show("選択したリクエスト結果をリストから削除してよろしいですか？", "リクエスト削除", MessageBoxButtons.YesNo) == DialogResult.Yes) {
-					var b = Program.DeleteReq();
+					var bDeleted = Program.DeleteReq();
 					// The list is reloaded even when deletion failed, so the grid matches whatever
 					// Program now holds.
 					this.ReadBulkReqList();
-					if (b){
+					if (bDeleted){
 						MessageBox.Show("完了しました", "リクエスト削除");
 					}
 					else {
@@ -1487,9 +1487,9 @@ namespace BulkConfirm {
 
 		private void 日レセ登録済みをすべて削除AToolStripMenuItem_Click(object sender, EventArgs e) {
 			if (MessageBox.Show("日レセまたはWebQKANに登録済みのリクエスト結果をリストから削除してよろしいですか？" + Environment.NewLine + "※非表示中のリクエストも含まれます", "リクエスト削除", MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation) == DialogResult.Yes) {
-				var b = Program.DeleteReqAll();
+				var bDeleted = Program.DeleteReqAll();
 				this.ReadBulkReqList();
-				if (b) {
+				if (bDeleted) {
 					MessageBox.Show("完了しました", "リクエスト削除");
 				}
 				else {
@@ -1500,9 +1500,9 @@ namespace BulkConfirm {
 
 		private void 結果取得済みリクエストをすべて削除RToolStripMenuItem_Click(object sender, EventArgs e) {
 			if (MessageBox.Show("結果取得済みおよびエラーが返却されたリクエスト結果をリストから削除してよろしいですか？" + Environment.NewLine + "※非表示中のリクエストも含まれます", "リクエスト削除", MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation) == DialogResult.Yes) {
-				var b = Program.DeleteReqAll2();
+				var bDeleted = Program.DeleteReqAll2();
 				this.ReadBulkReqList();
-				if (b) {
+				if (bDeleted) {
 					MessageBox.Show("完了しました", "リクエスト削除");
 				}
 				else {

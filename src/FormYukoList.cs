@@ -72,11 +72,11 @@ namespace BulkConfirm
                 foreach (var xPath in Directory.GetFileSystemEntries(sPath, "*.xml", SearchOption.AllDirectories))
                 {
                     var xdoc = XDocument.Load(xPath);
-                    var iKen = StrUty.GetValue(xdoc.Descendants("NumberOfNormalProcessing"));
+                    var sKen = StrUty.GetValue(xdoc.Descendants("NumberOfNormalProcessing"));
                     // The count is summed over every result file, so files reporting 30 and 20
                     // normal processings show "50件". It counts what the files report, not the rows
                     // added to the grid.
-                    iKensu += int.Parse(iKen);
+                    iKensu += int.Parse(sKen);
                     foreach (var xItem in xdoc.Descendants("BulkConfirmUnit"))
                     {
                         var hou = new HouOnResult();
@@ -164,8 +164,8 @@ namespace BulkConfirm
                 foreach (var xPath in Directory.GetFileSystemEntries(sPath, "*.xml", SearchOption.AllDirectories))
                 {
                     var xdoc = XDocument.Load(xPath);
-                    var iKen = StrUty.GetValue(xdoc.Descendants("NumberOfNormalProcessing"));
-                    iKensu += int.Parse(iKen);
+                    var sKen = StrUty.GetValue(xdoc.Descendants("NumberOfNormalProcessing"));
+                    iKensu += int.Parse(sKen);
                     foreach (var xItem in xdoc.Descendants("BulkConfirmUnit"))
                     {
                         var hou = new HouOnResult();

@@ -671,7 +671,7 @@ namespace BulkConfirm
                     // to 10 rounds, so it can still be running after the method returns.
                     if (ret != "OK")
                     {
-                        var Task = System.Threading.Tasks.Task.Run(() =>
+                        System.Threading.Tasks.Task.Run(() =>
                         {
                             HaitaKaijoPtid(sPtID);
                         });
@@ -726,7 +726,7 @@ namespace BulkConfirm
                     }
                     if (ret != "OK")
                     {
-                        var Task = System.Threading.Tasks.Task.Run(() =>
+                        System.Threading.Tasks.Task.Run(() =>
                         {
                             HaitaKaijoPtid(sPtID);
                         });
@@ -1745,35 +1745,34 @@ namespace BulkConfirm
             {
                 // 保健医療番号部分は記録しない
                 string sWork = sRetData;
-                XmlDocument doc3 = new XmlDocument();
+                XmlDocument doc = new XmlDocument();
                 // A body that is not well-formed XML is returned as it is, untraced.
-                try { doc3.Load(new StringReader(sWork)); } catch (XmlException) { return sRetData; }
-                XmlNode node2 = doc3.SelectSingleNode("//Patient_Information");
-                if (node2 != null)
+                try { doc.Load(new StringReader(sWork)); } catch (XmlException) { return sRetData; }
+                XmlNode ndPatient = doc.SelectSingleNode("//Patient_Information");
+                if (ndPatient != null)
                 {
-                    node2.ParentNode.RemoveChild(node2);
+                    ndPatient.ParentNode.RemoveChild(ndPatient);
                 }
-                XmlNode node3 = doc3.SelectSingleNode("//HealthInsurance_Information");
-                if (node3 != null)
+                XmlNode ndHealthIns = doc.SelectSingleNode("//HealthInsurance_Information");
+                if (ndHealthIns != null)
                 {
-                    node3.ParentNode.RemoveChild(node3);
+                    ndHealthIns.ParentNode.RemoveChild(ndHealthIns);
                 }
-                XmlNode node4 = doc3.SelectSingleNode("//PublicInsurance_Information");
-                if (node4 != null)
+                XmlNode ndPublicIns = doc.SelectSingleNode("//PublicInsurance_Information");
+                if (ndPublicIns != null)
                 {
-                    node4.ParentNode.RemoveChild(node4);
+                    ndPublicIns.ParentNode.RemoveChild(ndPublicIns);
                 }
-                StringBuilder stringBuilder = new StringBuilder();
-                StringBuilder output = stringBuilder;
+                StringBuilder sb = new StringBuilder();
                 XmlWriterSettings settings = new XmlWriterSettings();
                 settings.Indent = true;
                 settings.NewLineOnAttributes = false;
                 settings.OmitXmlDeclaration = false;
-                using (XmlWriter xmlWriter = XmlWriter.Create(output, settings))
+                using (XmlWriter xmlWriter = XmlWriter.Create(sb, settings))
                 {
-                    doc3.WriteTo(xmlWriter);
+                    doc.WriteTo(xmlWriter);
                 }
-                sWork = stringBuilder.ToString();
+                sWork = sb.ToString();
                 TraceLog.Write(string.Format("ORCA API結果\r\n{0}", sWork));
             }
             return sRetData;

@@ -249,8 +249,7 @@ namespace BulkConfirm
                     // returned, because the loop stops at the first match.
                     if (qu.Patient_Id == sPtid)
                     {
-                        QkanUser qku = new QkanUser(qu);
-                        lst.Add(qku);
+                        lst.Add(new QkanUser(qu));
                         break;
                     }
                 }
@@ -361,8 +360,7 @@ namespace BulkConfirm
                         {
                             // GetPatientData returns null when its request fails, and that null is
                             // added to the list as it is.
-                            QkanUser qku = GetPatientData(qu.Patient_Id);
-                            lst.Add(qku);
+                            lst.Add(GetPatientData(qu.Patient_Id));
                         }
                     }
                 }

@@ -588,14 +588,14 @@ namespace BulkConfirm
         /// An out-of-range index gives "". A negative index throws inside the try and also gives
         /// "".
         /// </summary>
-        public static string GetArrayValue(List<string> sStr, int index)
+        public static string GetArrayValue(List<string> lstStr, int index)
         {
             string sRet = "";
             try
             {
-                if (sStr.Count > index)
+                if (lstStr.Count > index)
                 {
-                    sRet = sStr[index];
+                    sRet = lstStr[index];
                 }
             }
             catch
@@ -623,8 +623,8 @@ namespace BulkConfirm
                     // 道, 府 or 県. Replace removes every occurrence of that text, not only the
                     // first.
                     Match m = Regex.Match(sStr, @"...??[都道府県]");
-                    lstRet.Add(m.Value.ToString());
-                    sStr = sStr.Replace(m.Value.ToString(), "");
+                    lstRet.Add(m.Value);
+                    sStr = sStr.Replace(m.Value, "");
                 }
                 catch
                 {
@@ -633,8 +633,8 @@ namespace BulkConfirm
 
                 //市区町村抽出
                 Match n = Regex.Match(sStr, @"(?:旭川|伊達|石狩|盛岡|奥州|田村|南相馬|那須塩原|東村山|武蔵村山|羽村|十日町|上越|富山|野々市|大町|蒲郡|四日市|姫路|大和郡山|廿日市|下松|岩国|田川|大村)市|.+?郡(?:玉村|大町|.+?)[町村]|.+?市.+?区|.+?[市区町村]");
-                lstRet.Add(n.Value.ToString());
-                sStr = sStr.Replace(n.Value.ToString(), "");
+                lstRet.Add(n.Value);
+                sStr = sStr.Replace(n.Value, "");
 
                 //後は番地そのま追加
                 lstRet.Add(sStr);
@@ -1259,7 +1259,7 @@ namespace BulkConfirm
             {
                 if (elem != null)
                 {
-                    sRet = elem.Value.ToString().Trim();
+                    sRet = elem.Value.Trim();
                 }
             }
             catch
@@ -1276,7 +1276,7 @@ namespace BulkConfirm
             {
                 if (elem != null)
                 {
-                    sRet = elem.Value.ToString().Trim();
+                    sRet = elem.Value.Trim();
                 }
             }
             catch
@@ -1294,7 +1294,7 @@ namespace BulkConfirm
                 if (elem != null)
                 {
                     // First() throws on an empty sequence, and that is caught and returns "".
-                    sRet = elem.First().Value.ToString().Trim();
+                    sRet = elem.First().Value.Trim();
                 }
             }
             catch
@@ -1523,25 +1523,25 @@ namespace BulkConfirm
 
             try
             {
-                string chk1 = Microsoft.VisualBasic.Strings.StrConv(onsKh.FutanNo.Trim(), Microsoft.VisualBasic.VbStrConv.Lowercase | Microsoft.VisualBasic.VbStrConv.Narrow, 0);
-                string chk2 = Microsoft.VisualBasic.Strings.StrConv(onsKh.JyukyushaNo.Trim(), Microsoft.VisualBasic.VbStrConv.Lowercase | Microsoft.VisualBasic.VbStrConv.Narrow, 0);
+                string sOnsFutanNo = Microsoft.VisualBasic.Strings.StrConv(onsKh.FutanNo.Trim(), Microsoft.VisualBasic.VbStrConv.Lowercase | Microsoft.VisualBasic.VbStrConv.Narrow, 0);
+                string sOnsJyukyushaNo = Microsoft.VisualBasic.Strings.StrConv(onsKh.JyukyushaNo.Trim(), Microsoft.VisualBasic.VbStrConv.Lowercase | Microsoft.VisualBasic.VbStrConv.Narrow, 0);
 
                 // The empty defaults "00000000" and "99999999" make a missing start or end date
                 // compare as unbounded in the string comparisons below.
-                string chk3 = GetSeirekiORCA(onsKh.StartDate, "00000000");
-                string chk4 = GetSeirekiORCA(onsKh.EndDate, "99999999");
+                string sOnsStart = GetSeirekiORCA(onsKh.StartDate, "00000000");
+                string sOnsEnd = GetSeirekiORCA(onsKh.EndDate, "99999999");
 
                 // Only the online-side values are trimmed. The billing-system numbers are narrowed
                 // and lower-cased but keep any surrounding spaces, which stops them from matching.
-                string chk5 = Microsoft.VisualBasic.Strings.StrConv(orcaKh.FutanNo, Microsoft.VisualBasic.VbStrConv.Lowercase | Microsoft.VisualBasic.VbStrConv.Narrow, 0);
-                string chk6 = Microsoft.VisualBasic.Strings.StrConv(orcaKh.JyukyushaNo, Microsoft.VisualBasic.VbStrConv.Lowercase | Microsoft.VisualBasic.VbStrConv.Narrow, 0);
+                string sOrcaFutanNo = Microsoft.VisualBasic.Strings.StrConv(orcaKh.FutanNo, Microsoft.VisualBasic.VbStrConv.Lowercase | Microsoft.VisualBasic.VbStrConv.Narrow, 0);
+                string sOrcaJyukyushaNo = Microsoft.VisualBasic.Strings.StrConv(orcaKh.JyukyushaNo, Microsoft.VisualBasic.VbStrConv.Lowercase | Microsoft.VisualBasic.VbStrConv.Narrow, 0);
 
-                string chk7 = GetSeirekiORCA(orcaKh.StartDate, "00000000");
-                string chk8 = GetSeirekiORCA(orcaKh.EndDate, "99999999");
+                string sOrcaStart = GetSeirekiORCA(orcaKh.StartDate, "00000000");
+                string sOrcaEnd = GetSeirekiORCA(orcaKh.EndDate, "99999999");
 
                 if (bLogFlg == true)
                 {
-                    TraceLog.Write(string.Format("{0}[{1}] {2}[{3}]", chk1, chk2, chk5, chk6));
+                    TraceLog.Write(string.Format("{0}[{1}] {2}[{3}]", sOnsFutanNo, sOnsJyukyushaNo, sOrcaFutanNo, sOrcaJyukyushaNo));
                 }
                 // Only class "012" records are compared. Any other class leaves the result at 0,
                 // so 0 means "not compared" and differs from 1, which means compared with no match
@@ -1553,7 +1553,7 @@ namespace BulkConfirm
                     // narrowing, and the online period to lie inside the billing-system period.
                     // Dates are compared as yyyyMMdd strings, so ordinal order equals date order;
                     // for example "20240401" <= "20240501" holds.
-                    if ((chk1 == chk5) && (chk2 == chk6) && (string.Compare(chk7, chk3) <= 0) && (string.Compare(chk8, chk4) >= 0))
+                    if ((sOnsFutanNo == sOrcaFutanNo) && (sOnsJyukyushaNo == sOrcaJyukyushaNo) && (string.Compare(sOrcaStart, sOnsStart) <= 0) && (string.Compare(sOrcaEnd, sOnsEnd) >= 0))
                     {
                         iRet = 3;
                         if (bLogFlg == true)
@@ -1561,12 +1561,12 @@ namespace BulkConfirm
                             TraceLog.Write(string.Format("負担者番号 一致、受給者番号 一致、有効期限 範囲内"));
                         }
                     }
-                    else if ((string.Compare(chk4, chk7) >= 0) && (string.Compare(chk3, chk8) <= 0))
+                    else if ((string.Compare(sOnsEnd, sOrcaStart) >= 0) && (string.Compare(sOnsStart, sOrcaEnd) <= 0))
                     {
                         iRet = 2;
                         if (bLogFlg == true)
                         {
-                            TraceLog.Write(string.Format("適用期間重複 オン資適用期間{0}～{1} ORCA適用期間{2}～{3}", chk3, chk4, chk7, chk8));
+                            TraceLog.Write(string.Format("適用期間重複 オン資適用期間{0}～{1} ORCA適用期間{2}～{3}", sOnsStart, sOnsEnd, sOrcaStart, sOrcaEnd));
                         }
                     }
                 }
@@ -1588,16 +1588,16 @@ namespace BulkConfirm
             bool bRet = false;
             try
             {
-                string chk1 = GetSeirekiORCA(qknHkn.StartDate, "00000000");
-                string chk2 = GetSeirekiORCA(qknHkn.EndDate, "99999999");
-                string chk3 = GetSeirekiORCA(hi.ShikakuFrom, "00000000");
-                string chk4 = GetSeirekiORCA(hi.ShikakuTo, "99999999");
+                string sQkanStart = GetSeirekiORCA(qknHkn.StartDate, "00000000");
+                string sQkanEnd = GetSeirekiORCA(qknHkn.EndDate, "99999999");
+                string sShikakuFrom = GetSeirekiORCA(hi.ShikakuFrom, "00000000");
+                string sShikakuTo = GetSeirekiORCA(hi.ShikakuTo, "99999999");
 
                 // Both periods overlap when this one ends on or after the qualification start and
                 // starts on or before the qualification end. Equal boundary days count as
                 // overlapping. A conversion that returns "" sorts before every date, so a bad end
                 // date fails the first test.
-                if ((string.Compare(chk2, chk3) >= 0) && (string.Compare(chk1, chk4) <= 0))
+                if ((string.Compare(sQkanEnd, sShikakuFrom) >= 0) && (string.Compare(sQkanStart, sShikakuTo) <= 0))
                 {
                     bRet = true;
                 }
@@ -1614,14 +1614,14 @@ namespace BulkConfirm
             bool bRet = false;
             try
             {
-                string chk1 = GetSeirekiORCA(qknKhi.StartDate, "00000000");
-                string chk2 = GetSeirekiORCA(qknKhi.EndDate, "99999999");
-                string chk3 = GetSeirekiORCA(hi.ShikakuFrom, "00000000");
-                string chk4 = GetSeirekiORCA(hi.ShikakuTo, "99999999");
+                string sQkanStart = GetSeirekiORCA(qknKhi.StartDate, "00000000");
+                string sQkanEnd = GetSeirekiORCA(qknKhi.EndDate, "99999999");
+                string sShikakuFrom = GetSeirekiORCA(hi.ShikakuFrom, "00000000");
+                string sShikakuTo = GetSeirekiORCA(hi.ShikakuTo, "99999999");
 
                 // This uses the same inclusive overlap rule as the insurance overload above,
                 // applied to a public-expense period.
-                if ((string.Compare(chk2, chk3) >= 0) && (string.Compare(chk1, chk4) <= 0))
+                if ((string.Compare(sQkanEnd, sShikakuFrom) >= 0) && (string.Compare(sQkanStart, sShikakuTo) <= 0))
                 {
                     bRet = true;
                 }
