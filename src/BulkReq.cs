@@ -45,8 +45,8 @@ namespace BulkConfirm
 		}
 
 		// 結果問合せの応答
-		public BulkReq(string data, string etcInfo, string uketuke, string enqTime, string errMessage, string resUrl, string resTime, bool resStatus)
-			: this(data, "", "", "", errMessage, "", uketuke)
+		public BulkReq(string date, string etcInfo, string uketuke, string enqTime, string errMessage, string resUrl, string resTime, bool resStatus)
+			: this(date, "", "", "", errMessage, "", uketuke)
 		{
 			_checked = resStatus;
 		}

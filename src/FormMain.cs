@@ -1064,7 +1064,7 @@ namespace BulkConfirm {
 
 		/// <summary>
 		/// Rebuilds every row from the list. Rows are added in list order, so a row's Index equals
-		/// its list position, which is the value kept in Program.brInt.
+		/// its list position, which is the value kept in Program.brIndex.
 		/// </summary>
 		private void ReadBulkReqList() {
 			dgvReqList.Rows.Clear();
@@ -1090,7 +1090,7 @@ namespace BulkConfirm {
 				});
 			}
 
-			// Applying the filter also clears the selection and resets Program.brInt.
+			// Applying the filter also clears the selection and resets Program.brIndex.
 			this.FilterView();
 			Application.DoEvents();
 		}
@@ -1487,7 +1487,7 @@ namespace BulkConfirm {
 
 		private void 日レセ登録済みをすべて削除AToolStripMenuItem_Click(object sender, EventArgs e) {
 			if (MessageBox.Show("日レセまたはWebQKANに登録済みのリクエスト結果をリストから削除してよろしいですか？" + Environment.NewLine + "※非表示中のリクエストも含まれます", "リクエスト削除", MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation) == DialogResult.Yes) {
-				var bDeleted = Program.DeleteReqAll();
+				var bDeleted = Program.DeleteRegisteredReqAll();
 				this.ReadBulkReqList();
 				if (bDeleted) {
 					MessageBox.Show("完了しました", "リクエスト削除");
@@ -1500,7 +1500,7 @@ namespace BulkConfirm {
 
 		private void 結果取得済みリクエストをすべて削除RToolStripMenuItem_Click(object sender, EventArgs e) {
 			if (MessageBox.Show("結果取得済みおよびエラーが返却されたリクエスト結果をリストから削除してよろしいですか？" + Environment.NewLine + "※非表示中のリクエストも含まれます", "リクエスト削除", MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation) == DialogResult.Yes) {
-				var bDeleted = Program.DeleteReqAll2();
+				var bDeleted = Program.DeleteFetchedReqAll();
 				this.ReadBulkReqList();
 				if (bDeleted) {
 					MessageBox.Show("完了しました", "リクエスト削除");
@@ -1531,19 +1531,19 @@ namespace BulkConfirm {
 			if(this.dgvReqList.SelectedRows.Count > 0) {
 				// With nothing selected, 0 is stored, which is also the first row. Callers that
 				// act on a row check SelectedRows first.
-				Program.brInt = this.dgvReqList.SelectedRows[0].Index;
+				Program.brIndex = this.dgvReqList.SelectedRows[0].Index;
 			}
 			else {
-				Program.brInt = 0;
+				Program.brIndex = 0;
 			}
 		}
 
 		private void dgvReqList_MouseDown(object sender, MouseEventArgs e) {
 			if (this.dgvReqList.SelectedRows.Count > 0) {
-				Program.brInt = this.dgvReqList.SelectedRows[0].Index;
+				Program.brIndex = this.dgvReqList.SelectedRows[0].Index;
 			}
 			else {
-				Program.brInt = 0;
+				Program.brIndex = 0;
 			}
 		}
 
@@ -1563,10 +1563,10 @@ namespace BulkConfirm {
 						this.dgvReqList.Rows[i].Visible = false;
 					}
 				}
-				// A hidden row may have been selected, so the selection is dropped and brInt goes
+				// A hidden row may have been selected, so the selection is dropped and brIndex goes
 				// back to 0.
 				dgvReqList.ClearSelection();
-				Program.brInt = 0;
+				Program.brIndex = 0;
 			}
 		}
 

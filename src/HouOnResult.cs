@@ -102,11 +102,11 @@ namespace BulkConfirm
 		// プロパティのセットを一つづつはかったるいので、つくっときました。
 		public HouOnResult( string sSyokai, string sName, string sKana,
 			                string sSex,    string sBirth,string sZip,
-			                string sAddress,string sValid,List<HokenInfo> sHoken,  
-			                bool  sSyujutu, bool  sSinryo,bool  sYakuzai,
-			                bool  sTokken,  bool  sGenteki,bool  sToksitu,
-			                string sDouiFrom,string sDouiTo, MesHead sMsHead,
-			                MesBody sMsBody,   string sResultList,    string sRegist)
+			                string sAddress,string sValid,List<HokenInfo> lstHoken,  
+			                bool  bSyujutu, bool  bSinryo,bool  bYakuzai,
+			                bool  bTokken,  bool  bGenteki,bool  bToksitu,
+			                string sDouiFrom,string sDouiTo, MesHead msHead,
+			                MesBody msBody,   string sResultList,    string sRegist)
 		{
 			_syokaiNo               = sSyokai;
 			_name                   = sName;
@@ -118,17 +118,17 @@ namespace BulkConfirm
 			_valid                  = sValid;
 			// Stores the caller's list as is. If null is passed, Hoken stays null, unlike after
 			// the parameterless constructor.
-			_hoken                  = sHoken;
-			_syujutu                = sSyujutu;
-			_sinryo                 = sSinryo;
-			_yakuzai                = sYakuzai;
-			_tokken                 = sTokken;
-			_genteki                = sGenteki;
-			_toksitu                = sToksitu; 
+			_hoken                  = lstHoken;
+			_syujutu                = bSyujutu;
+			_sinryo                 = bSinryo;
+			_yakuzai                = bYakuzai;
+			_tokken                 = bTokken;
+			_genteki                = bGenteki;
+			_toksitu                = bToksitu; 
 			_douiFrom               = sDouiFrom;
 			_douiTo                 = sDouiTo;
-			_mshead                 = sMsHead;
-			_msbody                 = sMsBody;
+			_mshead                 = msHead;
+			_msbody                 = msBody;
 			_resultlist             = sResultList;
 			_regist                 = sRegist;
 		}

@@ -243,7 +243,7 @@ namespace BulkConfirm
                             }
 
                             //取得結果
-                            br = new BulkReq(data: date, etcInfo: "", uketuke: "", enqTime: "", errMessage: ErrMes, resUrl: "", resTime: "", resStatus: bDl);
+                            br = new BulkReq(date: date, etcInfo: "", uketuke: "", enqTime: "", errMessage: ErrMes, resUrl: "", resTime: "", resStatus: bDl);
                         }
 
                         //一時フォルダ削除
@@ -468,7 +468,7 @@ namespace BulkConfirm
                             }
 
                             //取得結果
-                            br = new BulkReq(data: date, etcInfo: "", uketuke: "", enqTime: "", errMessage: ErrMes, resUrl: "", resTime: "", resStatus: bDl);
+                            br = new BulkReq(date: date, etcInfo: "", uketuke: "", enqTime: "", errMessage: ErrMes, resUrl: "", resTime: "", resStatus: bDl);
                         }
 
                         //一時フォルダ削除
@@ -694,7 +694,7 @@ namespace BulkConfirm
                             }
 
                             //取得結果
-                            br = new BulkReq(data: date, etcInfo: "", uketuke: "", enqTime: "", errMessage: ErrMes, resUrl: "", resTime: "", resStatus: bDl);
+                            br = new BulkReq(date: date, etcInfo: "", uketuke: "", enqTime: "", errMessage: ErrMes, resUrl: "", resTime: "", resStatus: bDl);
                         }
 
                         //一時フォルダ削除
@@ -1145,7 +1145,7 @@ namespace BulkConfirm
                             ErrMes = string.Format("取得済み({0}件中エラー{1}件)", RCount.ToString(), ECount.ToString());
                         }
                         //取得結果
-                        br = new BulkReq(data: date, etcInfo: "", uketuke: "", enqTime: "", errMessage: ErrMes, resUrl: "", resTime: "", resStatus: bDl);
+                        br = new BulkReq(date: date, etcInfo: "", uketuke: "", enqTime: "", errMessage: ErrMes, resUrl: "", resTime: "", resStatus: bDl);
 
                         //一時フォルダ削除
                         Directory.Delete(TempFolder, true);
@@ -1192,7 +1192,7 @@ namespace BulkConfirm
                                 ErrMes = string.Format("取得済み({0}件中エラー{1}件)", count, error);
                             }
                             //取得結果
-                            br = new BulkReq(data: date, etcInfo: "", uketuke: "", enqTime: "", errMessage: ErrMes, resUrl: "", resTime: "", resStatus: bDl);
+                            br = new BulkReq(date: date, etcInfo: "", uketuke: "", enqTime: "", errMessage: ErrMes, resUrl: "", resTime: "", resStatus: bDl);
                         }
                     }
                 }
@@ -1507,7 +1507,7 @@ namespace BulkConfirm
                             ErrMes = string.Format("取得済み({0}件中エラー{1}件)", RCount.ToString(), ECount.ToString());
                         }
                         //取得結果
-                        br = new BulkReq(data: date, etcInfo: "", uketuke: "", enqTime: "", errMessage: ErrMes, resUrl: "", resTime: "", resStatus: bDl);
+                        br = new BulkReq(date: date, etcInfo: "", uketuke: "", enqTime: "", errMessage: ErrMes, resUrl: "", resTime: "", resStatus: bDl);
 
                         //一時フォルダ削除
                         Directory.Delete(TempFolder, true);
@@ -1552,7 +1552,7 @@ namespace BulkConfirm
                                 ErrMes = string.Format("取得済み({0}件中エラー{1}件)", count, error);
                             }
                             //取得結果
-                            br = new BulkReq(data: date, etcInfo: "", uketuke: "", enqTime: "", errMessage: ErrMes, resUrl: "", resTime: "", resStatus: bDl);
+                            br = new BulkReq(date: date, etcInfo: "", uketuke: "", enqTime: "", errMessage: ErrMes, resUrl: "", resTime: "", resStatus: bDl);
                         }
                     }
                 }
@@ -1830,7 +1830,7 @@ namespace BulkConfirm
                         {
                             ErrMes = string.Format("取得済み({0}件中エラー{1}件)", RCount.ToString(), ECount.ToString());
                         }
-                        br = new BulkReq(data: date, etcInfo: "", uketuke: "", enqTime: "", errMessage: ErrMes, resUrl: "", resTime: "", resStatus: bDl);
+                        br = new BulkReq(date: date, etcInfo: "", uketuke: "", enqTime: "", errMessage: ErrMes, resUrl: "", resTime: "", resStatus: bDl);
 
                         //一時フォルダ削除
                         Directory.Delete(TempFolder, true);
@@ -1875,7 +1875,7 @@ namespace BulkConfirm
                                 ErrMes = string.Format("取得済み({0}件中エラー{1}件)", count, error);
                             }
                             //取得結果
-                            br = new BulkReq(data: date, etcInfo: "", uketuke: "", enqTime: "", errMessage: ErrMes, resUrl: "", resTime: "", resStatus: bDl);
+                            br = new BulkReq(date: date, etcInfo: "", uketuke: "", enqTime: "", errMessage: ErrMes, resUrl: "", resTime: "", resStatus: bDl);
                         }
                     }
                 }

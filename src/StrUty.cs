@@ -1407,7 +1407,7 @@ namespace BulkConfirm
             return sb.ToString();
         }
 
-        public static string ApeendString(string sBase, string sValue)
+        public static string AppendString(string sBase, string sValue)
         {
             string sResult = "";
             if (NotEmpty(sBase))

@@ -37,17 +37,17 @@ namespace BulkConfirm.Tests
                 list.Add(new BulkReq("d", "オンライン診療", "", "", "受付番号が見つかりません", "未", "4")); // failed
                 list.Add(new BulkReq("d", "日レセ患者資格有効性", "", "", "", "", "5"));                  // pending
 
-                Program.brInt = 4;
+                Program.brIndex = 4;
                 Assert.True(Program.DeleteReq());
                 Assert.Equal(new[] { "1", "2", "3", "4" }, list.Select(x => x.UkeNo));
 
-                Assert.True(Program.DeleteReqAll());
+                Assert.True(Program.DeleteRegisteredReqAll());
                 Assert.Equal(new[] { "1", "3", "4" }, Program.brTable.BulkReqList.Select(x => x.UkeNo));
 
-                Assert.True(Program.DeleteReqAll2());
+                Assert.True(Program.DeleteFetchedReqAll());
                 Assert.Equal(new[] { "1" }, new BulkReqTable().BulkReqList.Select(x => x.UkeNo));
 
-                Program.brInt = 5;
+                Program.brIndex = 5;
                 Assert.Null(Program.GetCurrentBR());
                 Assert.False(Program.DeleteReq());
             }
