@@ -588,7 +588,7 @@ namespace BulkConfirm {
 
 #pragma warning restore CS1591
 
-		#endregion soruce
+		#endregion
 
 		/// <summary>
 		/// Failures here are only logged, so the window still opens with default bounds, filter and

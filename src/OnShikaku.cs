@@ -187,7 +187,7 @@ namespace BulkConfirm
                         Encoding encoding = new UTF8Encoding(false);
 
                         //一時フォルダにzip解凍
-                        string TempFolder = Path.Combine(Path.GetTempPath(), "BKCON");
+                        string TempFolder = Path.Combine(Path.GetTempPath(), APPKEY);
                         if (Directory.Exists(TempFolder)) Directory.Delete(TempFolder, true);   // 例外で残った前回の展開分
                         ZipFile.ExtractToDirectory(ResFile, TempFolder, encoding);
 
@@ -418,7 +418,7 @@ namespace BulkConfirm
                         Encoding encoding = new UTF8Encoding(false);
 
                         //一時フォルダにzip解凍
-                        string TempFolder = Path.Combine(Path.GetTempPath(), "BKCON");
+                        string TempFolder = Path.Combine(Path.GetTempPath(), APPKEY);
                         if (Directory.Exists(TempFolder)) Directory.Delete(TempFolder, true);   // 例外で残った前回の展開分
                         ZipFile.ExtractToDirectory(ResFile, TempFolder, encoding);
 
@@ -644,7 +644,7 @@ namespace BulkConfirm
                         Encoding encoding = new UTF8Encoding(false);
 
                         //一時フォルダにzip解凍
-                        string TempFolder = Path.Combine(Path.GetTempPath(), "BKCON");
+                        string TempFolder = Path.Combine(Path.GetTempPath(), APPKEY);
                         if (Directory.Exists(TempFolder)) Directory.Delete(TempFolder, true);   // 例外で残った前回の展開分
                         ZipFile.ExtractToDirectory(ResFile, TempFolder, encoding);
 
@@ -1096,7 +1096,7 @@ namespace BulkConfirm
                         Encoding encoding = new UTF8Encoding(false);
 
                         //一時フォルダにzip解凍
-                        string TempFolder = Path.Combine(Path.GetTempPath(), "BKCON");
+                        string TempFolder = Path.Combine(Path.GetTempPath(), APPKEY);
                         if (Directory.Exists(TempFolder)) Directory.Delete(TempFolder, true);   // 例外で残った前回の展開分
                         ZipFile.ExtractToDirectory(ResFile, TempFolder, encoding);
 
@@ -1462,7 +1462,7 @@ namespace BulkConfirm
                         Encoding encoding = new UTF8Encoding(false);
 
                         //一時フォルダにzip解凍
-                        string TempFolder = Path.Combine(Path.GetTempPath(), "BKCON");
+                        string TempFolder = Path.Combine(Path.GetTempPath(), APPKEY);
                         if (Directory.Exists(TempFolder)) Directory.Delete(TempFolder, true);   // 例外で残った前回の展開分
                         ZipFile.ExtractToDirectory(ResFile, TempFolder, encoding);
 
@@ -1784,7 +1784,7 @@ namespace BulkConfirm
                         Encoding encoding = new UTF8Encoding(false);
 
                         //一時フォルダにzip解凍
-                        string TempFolder = Path.Combine(Path.GetTempPath(), "BKCON");
+                        string TempFolder = Path.Combine(Path.GetTempPath(), APPKEY);
                         if (Directory.Exists(TempFolder)) Directory.Delete(TempFolder, true);   // 例外で残った前回の展開分
                         ZipFile.ExtractToDirectory(ResFile, TempFolder, encoding);
 
@@ -2164,7 +2164,7 @@ namespace BulkConfirm
         /// <summary>
         /// 薬剤情報等閲覧PDF要求送信
         /// </summary>
-        public string CreateYakurekiRequest(HokenInfo Hoken, int iKbn = 2, int iType = 1, int iSyohou = 0, string sKey = "BKCON")
+        public string CreateYakurekiRequest(HokenInfo Hoken, int iKbn = 2, int iType = 1, int iSyohou = 0, string sKey = APPKEY)
         {
             string sRet = "";
             try
@@ -2323,7 +2323,7 @@ namespace BulkConfirm
         /// <summary>
         /// 特定健診情報閲覧PDF要求送信
         /// </summary>
-        public string CreateKensinRequest(HokenInfo Hoken, int iKbn = 2, string sKey = "BKCON")
+        public string CreateKensinRequest(HokenInfo Hoken, int iKbn = 2, string sKey = APPKEY)
         {
             string sRet = "";
             try
@@ -2535,7 +2535,7 @@ namespace BulkConfirm
         /// <summary>
         /// 救急時医療情報リクエストファイル作成
         /// </summary>
-        public string CreateEmergencyRequest(HokenInfo Hoken, string sBirth, string sSex, int iKbn, bool bDoui, string sFolder, string sKey = "BKCON")
+        public string CreateEmergencyRequest(HokenInfo Hoken, string sBirth, string sSex, int iKbn, bool bDoui, string sFolder, string sKey = APPKEY)
         {
             string sRet = "";
             try
@@ -2664,7 +2664,7 @@ namespace BulkConfirm
                         Encoding encoding = new UTF8Encoding(false);
 
                         //一時フォルダにzip解凍
-                        string TempFolder = Path.Combine(Path.GetTempPath(), "BKCON");
+                        string TempFolder = Path.Combine(Path.GetTempPath(), APPKEY);
                         if (Directory.Exists(TempFolder)) Directory.Delete(TempFolder, true);   // 例外で残った前回の展開分
                         ZipFile.ExtractToDirectory(sResFile, TempFolder, encoding);
 

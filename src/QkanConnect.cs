@@ -65,9 +65,9 @@ namespace BulkConfirm
             // going backwards from today. It returns null if any window throws. Windows answered
             // with a non-"0000" result are only logged and skipped.
             QkanUserTable quTable = null;
-            // iDays starts at WAIT_TIME, which is 100, and iTimes starts at 10. Both are replaced
-            // by the QkanGetDays and QkanGetTimes settings when those parse.
-            int iDays = WAIT_TIME;
+            // iDays starts at 100 and iTimes at 10. Both are replaced by the QkanGetDays and
+            // QkanGetTimes settings when those parse.
+            int iDays = 100;
             int iTimes = 10;
             try
             {
